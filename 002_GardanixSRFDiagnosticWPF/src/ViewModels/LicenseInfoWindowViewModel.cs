@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using Gardanix.Utilities;
+using Unclassified.TxLib;
+
+namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
+{
+	/// <summary>
+	/// Viewmodel for the license info window.
+	/// </summary>
+	internal class LicenseInfoWindowViewModel : BaseViewModel
+	{
+		public LicenseInfoWindowViewModel()
+		{
+			// The licence text is read from the embedded resource only on the first access to
+			// Text, then cached.
+			_licenseInfoText = new Lazy<string>( () =>
+			{
+				using( var stream = GetType().Assembly.GetManifestResourceStream($"Gardanix.SRF.Diagnostic.WPF.3rdPartyLicenses.txt") )
+				using( var reader = new StreamReader(stream) )
+				{
+					return reader.ReadToEnd();
+				}
+			});
+
+			Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.LicenseInfoWindowViewModel.Title");
+
+			// Re-translates the title on every dictionary change, so an open window follows a
+			// language switch.
+			Tx.DictionaryChanged += ( sender, e ) =>
+			{
+				Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.LicenseInfoWindowViewModel.Title");
+			};
+		}
+
+		readonly Lazy<string> _licenseInfoText;
+		public string Text => _licenseInfoText.Value;
+	}
+}
