@@ -33,12 +33,8 @@ namespace Gardanix.Behaviors
 		public static readonly DependencyProperty CommandProperty =
 			DependencyProperty.RegisterAttached("Command", typeof(ICommand), typeof(ExecuteCommandOnClickBehavior));
 
-		/// <summary>
-		/// Registered under the name "CommandProperty", not "CommandParameter"; the accessors go
-		/// through this field, so the name only matters to callers that look it up by string.
-		/// </summary>
 		public static readonly DependencyProperty CommandParameterProperty =
-			DependencyProperty.RegisterAttached("CommandProperty", typeof(object), typeof(ExecuteCommandOnClickBehavior));
+			DependencyProperty.RegisterAttached("CommandParameter", typeof(object), typeof(ExecuteCommandOnClickBehavior));
 
 		public static readonly DependencyProperty ClickCountProperty =
 			DependencyProperty.RegisterAttached("ClickCount", typeof(int), typeof(ExecuteCommandOnClickBehavior), new PropertyMetadata(1));

@@ -1,0 +1,44 @@
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+
+namespace Gardanix.Utilities
+{
+	/// <summary>
+	/// Extensions for <see cref="BinaryReader"/>.
+	/// </summary>
+	public static class BinaryReaderExtensions
+	{
+		/// <summary>
+		/// Reads as many bytes as the marshalled size of <typeparamref name="T"/> and marshals
+		/// them into a <typeparamref name="T"/>.
+		/// </summary>
+		/// <typeparam name="T">The structure to read.</typeparam>
+		/// <param name="reader">The reader.</param>
+		/// <returns>The structure read.</returns>
+		/// <exception cref="EndOfStreamException">When the stream ends before the structure does.</exception>
+		public static async Task<T> ReadStructAsync<T>(this BinaryReader reader)
+			where T : struct
+		{
+			var bytes = new byte[Marshal.SizeOf<T>()];
+			int offset = 0;
+			while (offset < bytes.Length)
+			{
+				int count = await reader.BaseStream.ReadAsync(bytes, offset, bytes.Length - offset).ConfigureAwait(false);
+				if (count == 0)
+					throw new EndOfStreamException();
+				offset += count;
+			}
+
+			GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			try
+			{
+				return Marshal.PtrToStructure<T>(handle.AddrOfPinnedObject());
+			}
+			finally
+			{
+				handle.Free();
+			}
+		}
+	}
+}

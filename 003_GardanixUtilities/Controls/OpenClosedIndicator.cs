@@ -1,0 +1,44 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace Gardanix.Controls.WPF
+{
+	/// <summary>
+	/// A round lamp that shows whether something, such as a guard door, is open (red) or closed
+	/// (green).
+	/// </summary>
+	public class OpenClosedIndicator : FrameworkElement
+	{
+		/// <summary>
+		/// Identifies the <see cref="IsOpen"/> dependency property.
+		/// </summary>
+		public static readonly DependencyProperty IsOpenProperty =
+			DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(OpenClosedIndicator), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
+
+		/// <summary>
+		/// Gets or sets whether the lamp shows open.
+		/// </summary>
+		public bool IsOpen
+		{
+			get { return (bool)this.GetValue(IsOpenProperty); }
+			set { this.SetValue(IsOpenProperty, value); }
+		}
+
+		/// <summary>
+		/// Asks for 16 × 16 unless Width and Height say otherwise.
+		/// </summary>
+		protected override Size MeasureOverride(Size availableSize)
+		{
+			return new Size(16, 16);
+		}
+
+		/// <summary>
+		/// Draws a circle filling the element, red when open and green when closed.
+		/// </summary>
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			double radius = System.Math.Min(this.RenderSize.Width, this.RenderSize.Height) / 2;
+			drawingContext.DrawEllipse(this.IsOpen ? Brushes.Red : Brushes.LimeGreen, new Pen(Brushes.DimGray, 1), new Point(this.RenderSize.Width / 2, this.RenderSize.Height / 2), radius - 0.5, radius - 0.5);
+		}
+	}
+}
