@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using Gardanix.SRF.Diagnostic.Enumerations;
 using Gardanix.SRF.Diagnostic.Requests;
 using Gardanix.SRF.Diagnostic.Structures;
-using Gardanix.Utilities.Core;
+using Gardanix.Utilities;
 using Unclassified.TxLib;
 
 namespace Gardanix.SRF.Diagnostic.WPF.Services

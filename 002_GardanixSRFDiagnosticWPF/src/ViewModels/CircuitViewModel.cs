@@ -12,8 +12,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
     using Interfaces;
     using LiveCharts;
     using LiveCharts.Defaults;
-    using Models;
-    using Services;
+    using Gardanix.SRF.Diagnostic.Models;
+    using Gardanix.SRF.Diagnostic.Services;
     using Utilities;
     using Unclassified.TxLib;
     using Utilities.Services;

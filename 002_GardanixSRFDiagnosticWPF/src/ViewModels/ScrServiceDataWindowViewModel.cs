@@ -153,9 +153,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
                // Setting the counter to 0 here disables the reset command through
                // CanResetExternalFeedbackCicuitSwitchCycleCount, even before fresh counts arrive.
                ExternalFeedbackCircuitSwitchCycleCount = 0;
-               // This reload reenters while IsBusy is still true from this method, so
-               // LoadScrServiceDataAsync returns at once without reading anything; the counter
-               // shown stays at the 0 set just above until a later refresh arrives.
+               // LoadScrServiceDataAsync returns at once while busy, so IsBusy is released first;
+               // the reload then reads the service data and the counts back from the device.
+               IsBusy = false;
                await LoadScrServiceDataAsync();
             }
          }
