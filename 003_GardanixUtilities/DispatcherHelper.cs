@@ -48,6 +48,14 @@ namespace Gardanix.Utilities
 			if (UIDispatcher == null || UIDispatcher.CheckAccess())
 				return action();
 
+			return InvokeOnUIAsync(action);
+		}
+
+		/// <summary>
+		/// Kept apart from <see cref="RunAsync"/>, so that running at once needs no dispatcher types.
+		/// </summary>
+		private static Task InvokeOnUIAsync(Func<Task> action)
+		{
 			return UIDispatcher.InvokeAsync(action).Task.Unwrap();
 		}
 	}

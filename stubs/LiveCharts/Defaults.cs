@@ -12,11 +12,6 @@ namespace LiveCharts.Defaults
         private double _x;
         private double _y;
 
-        /// <summary>Creates the point (0, 0).</summary>
-        public ObservablePoint()
-        {
-        }
-
         /// <summary>Creates the point (<paramref name="x"/>, <paramref name="y"/>).</summary>
         public ObservablePoint(double x, double y)
         {
@@ -57,54 +52,20 @@ namespace LiveCharts.Defaults
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
-    /// <summary>A value at a point in time that tells when either changes.</summary>
-    public class DateTimePoint : INotifyPropertyChanged
+    /// <summary>A value at a point in time.</summary>
+    public class DateTimePoint
     {
-        private DateTime _dateTime;
-        private double _value;
-
-        /// <summary>Creates a point with the default time and value 0.</summary>
-        public DateTimePoint()
-        {
-        }
-
         /// <summary>Creates the point (<paramref name="dateTime"/>, <paramref name="value"/>).</summary>
         public DateTimePoint(DateTime dateTime, double value)
         {
-            _dateTime = dateTime;
-            _value = value;
+            DateTime = dateTime;
+            Value = value;
         }
 
         /// <summary>The time.</summary>
-        public DateTime DateTime
-        {
-            get => _dateTime;
-            set
-            {
-                if (_dateTime == value)
-                    return;
-                _dateTime = value;
-                OnPropertyChanged();
-            }
-        }
+        public DateTime DateTime { get; }
 
         /// <summary>The value.</summary>
-        public double Value
-        {
-            get => _value;
-            set
-            {
-                if (_value.Equals(value))
-                    return;
-                _value = value;
-                OnPropertyChanged();
-            }
-        }
-
-        /// <inheritdoc />
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void OnPropertyChanged([CallerMemberName] string propertyName = null) =>
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        public double Value { get; }
     }
 }

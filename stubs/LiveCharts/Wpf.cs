@@ -37,17 +37,6 @@ namespace LiveCharts.Wpf
     /// <summary>A series drawn as a line through its points.</summary>
     public class LineSeries : Series
     {
-        /// <summary>Identifies <see cref="PointGeometrySize"/>.</summary>
-        public static readonly DependencyProperty PointGeometrySizeProperty = DependencyProperty.Register(
-            nameof(PointGeometrySize), typeof(double), typeof(LineSeries), new PropertyMetadata(8d));
-
-        /// <summary>The size of the marks at the points; 0 for none.</summary>
-        public double PointGeometrySize
-        {
-            get => (double)GetValue(PointGeometrySizeProperty);
-            set => SetValue(PointGeometrySizeProperty, value);
-        }
-
         /// <inheritdoc />
         protected override Freezable CreateInstanceCore() => new LineSeries();
     }

@@ -57,6 +57,8 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public Task SendRequestAsync(IWriteRequest request) => Sender.SendRequestAsync(request);
 
+		public async Task<DateTime> GetTimestampAsync() => (DateTime)new TimeStamp { Bytes = await GetBytesAsync(new TimestampReadRequest()) };
+
 		public Task<TeachDataResult> GetTeachDataAsync(int? lastPosition = null, IProgress<double> progress = null)
 		{
 			TeachDataLastPositions.Add(lastPosition);
@@ -87,7 +89,6 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public void UpdatePorts() => throw new NotSupportedException();
 
-		public Task<DateTime> GetTimestampAsync() => throw new NotSupportedException();
 
 		public void CleanUp() => throw new NotSupportedException();
 	}

@@ -30,7 +30,18 @@ namespace Gardanix.SRF.Diagnostic.Tests
 			return Task.CompletedTask;
 		}
 
-		public Task<int> AskUserAsync(string message, Dictionary<string, string> answers, string title, string headline) => throw new NotSupportedException();
+		public List<string> Questions { get; } = new List<string>();
+
+		/// <summary>
+		/// Index of the answer every question gets.
+		/// </summary>
+		public int Answer { get; set; }
+
+		public Task<int> AskUserAsync(string message, Dictionary<string, string> answers, string title, string headline)
+		{
+			Questions.Add(message);
+			return Task.FromResult(Answer);
+		}
 
 		public Task<string> ShowOpenFileDialogAsync(string title, string initialDirectory, string filter, string fileName) => throw new NotSupportedException();
 

@@ -82,8 +82,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         // last, so a template change is raised only after the snapshot is stored.
         case nameof(Data):
           DataPoint<DateTime, SensorDataViewModel> dataPoint = new DataPoint<DateTime, SensorDataViewModel>(DateTime.Now, new SensorDataViewModel(ModelObject.Data));
-          _data.Add(dataPoint);
           _latestDataPoint = dataPoint;
+          _data.Add(dataPoint);
 
           this.SupplyVoltageChartValues.Add(new DateTimePoint(dataPoint.Key, dataPoint.Value.SupplyVoltage));
           this.TemperatureChartValues.Add(new DateTimePoint(dataPoint.Key, dataPoint.Value.Temperature));

@@ -1,0 +1,82 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Gardanix.SRF.Diagnostic.Services;
+using Gardanix.SRF.Diagnostic.Stubs;
+using Gardanix.SRF.Diagnostic.WPF.ViewModels;
+using Xunit;
+
+namespace Gardanix.SRF.Diagnostic.Tests
+{
+	/// <summary>
+	/// A circuit's tab: its sensors' data and charts, the opening counter and the texts.
+	/// </summary>
+	public class CircuitViewModelTests
+	{
+		private static async Task<CircuitViewModel> LoadAsync(LoopbackCommunicationService communication, RecordingDialogService dialogService) =>
+			new CircuitViewModel((await new CircuitService(communication).GetCircuitsAsync(null)).Circuits.First(), communication, dialogService);
+
+		[Fact]
+		public async Task SensorDataReachesSnapshotsAndCharts()
+		{
+			var device = SrfDevice.CreateDefault();
+			using (var communication = new LoopbackCommunicationService(device))
+			{
+				var circuit = await LoadAsync(communication, new RecordingDialogService());
+				var sensor = circuit.Sensors[1];
+				device.Circuits[0].Sensors[1].SupplyVoltage = 21.5;
+
+				await sensor.RefreshDataAsync();
+
+				Assert.Equal(21.5, sensor.Data.SupplyVoltage);
+				Assert.Equal(21.5, sensor.SupplyVoltageChartValues.Last().Value);
+				Assert.Equal(21.5, circuit.SupplyVoltageChartValues[1].Y);
+				Assert.Equal(2, sensor.DataPoints.Count);
+				circuit.SelectedSensor = sensor;
+				Assert.True(sensor.IsSelected);
+			}
+		}
+
+		[Fact]
+		public async Task ResetOpeningsAfterConfirmation()
+		{
+			var device = SrfDevice.CreateDefault();
+			using (var communication = new LoopbackCommunicationService(device))
+			{
+				var dialogService = new RecordingDialogService { Answer = 0 };
+				var circuit = await LoadAsync(communication, dialogService);
+				var sensor = circuit.Sensors[0];
+				Assert.True(circuit.ResetOpeningsCommand.CanExecute(sensor));
+
+				circuit.ResetOpeningsCommand.Execute(sensor);
+				for (int i = 0; i < 100 && sensor.Openings != 0; i++)
+					await Task.Delay(50);
+
+				Assert.Equal(0u, sensor.Openings);
+				Assert.Equal(0u, device.Circuits[0].Sensors[0].DoorOpenCount);
+				Assert.False(circuit.IsBusy);
+			}
+		}
+
+		[Fact]
+		public async Task EditedTextsAreCommitted()
+		{
+			var device = SrfDevice.CreateDefault();
+			using (var communication = new LoopbackCommunicationService(device))
+			{
+				var circuit = await LoadAsync(communication, new RecordingDialogService());
+				var edit = new EditCircuitViewModel(circuit.ModelObject, () => true, new RecordingDialogService());
+				bool committed = false;
+				edit.CommittedChanges += (sender, e) => committed = true;
+				edit.Info = "Neue Info";
+				edit.Sensors[2].Name = "Not-Halt";
+
+				await edit.CommitAsync();
+
+				Assert.True(committed);
+				Assert.Equal("Neue Info", device.Circuits[0].Info);
+				Assert.Equal("Not-Halt", device.Circuits[0].Sensors[2].Name);
+				Assert.Equal("Neue Info", circuit.Info);
+			}
+		}
+	}
+}
