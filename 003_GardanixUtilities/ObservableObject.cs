@@ -34,12 +34,7 @@ namespace Gardanix.Utilities
 		/// <returns><c>true</c> if the value changed, otherwise <c>false</c>.</returns>
 		protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
 		{
-			if (EqualityComparer<T>.Default.Equals(field, value))
-				return false;
-
-			field = value;
-			this.OnPropertyChanged(propertyName);
-			return true;
+			return this.SetProperty(ref field, value, propertyName, null);
 		}
 
 		/// <summary>
