@@ -10,13 +10,8 @@ namespace Gardanix.Utilities
 	public static class BinaryReaderExtensions
 	{
 		/// <summary>
-		/// Reads as many bytes as the marshalled size of <typeparamref name="T"/> and marshals
-		/// them into a <typeparamref name="T"/>.
+		/// Reads one <typeparamref name="T"/>; throws <see cref="EndOfStreamException"/> if the stream ends early.
 		/// </summary>
-		/// <typeparam name="T">The structure to read.</typeparam>
-		/// <param name="reader">The reader.</param>
-		/// <returns>The structure read.</returns>
-		/// <exception cref="EndOfStreamException">When the stream ends before the structure does.</exception>
 		public static async Task<T> ReadStructAsync<T>(this BinaryReader reader)
 			where T : struct
 		{

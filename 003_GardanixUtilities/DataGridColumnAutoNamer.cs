@@ -8,12 +8,6 @@ namespace Gardanix.Utilities
 	/// </summary>
 	public static class DataGridColumnAutoNamer
 	{
-		/// <summary>
-		/// Handler for <see cref="DataGrid.AutoGeneratingColumn"/>: sets the header of the
-		/// generated column to the property's <see cref="DisplayNameAttribute"/>, if it has one.
-		/// </summary>
-		/// <param name="sender">The DataGrid.</param>
-		/// <param name="e">The event data.</param>
 		public static void DataGridAutoGeneratingColumnEventHandler(object sender, DataGridAutoGeneratingColumnEventArgs e)
 		{
 			var displayName = (e.PropertyDescriptor as PropertyDescriptor)?.Attributes[typeof(DisplayNameAttribute)] as DisplayNameAttribute;

@@ -5,19 +5,14 @@ using System.Windows.Threading;
 namespace Gardanix.Utilities
 {
 	/// <summary>
-	/// Runs code on the UI thread. The start of the program calls <see cref="Initialize"/> on the
-	/// UI thread; until then, and on the UI thread itself, code runs at once.
+	/// Runs code on the UI thread.
 	/// </summary>
 	public static class DispatcherHelper
 	{
-		/// <summary>
-		/// Gets the dispatcher of the UI thread, or <c>null</c> before <see cref="Initialize"/>.
-		/// </summary>
 		public static Dispatcher UIDispatcher { get; private set; }
 
 		/// <summary>
-		/// Takes the dispatcher of the calling thread as <see cref="UIDispatcher"/>. Call it once
-		/// on the UI thread, for example in the application's start-up.
+		/// Must be called once on the UI thread, e.g. at start-up.
 		/// </summary>
 		public static void Initialize()
 		{
@@ -25,10 +20,8 @@ namespace Gardanix.Utilities
 		}
 
 		/// <summary>
-		/// Runs <paramref name="action"/> at once when there is no UI dispatcher or the caller is
-		/// on the UI thread, otherwise queues it on the UI thread without waiting.
+		/// Runs at once without a UI dispatcher or on the UI thread, otherwise queues without waiting.
 		/// </summary>
-		/// <param name="action">The code to run.</param>
 		public static void CheckBeginInvokeOnUI(Action action)
 		{
 			if (UIDispatcher == null || UIDispatcher.CheckAccess())
@@ -38,11 +31,8 @@ namespace Gardanix.Utilities
 		}
 
 		/// <summary>
-		/// Runs the asynchronous <paramref name="action"/> on the UI thread, or at once when there
-		/// is no UI dispatcher or the caller is on the UI thread.
+		/// Runs on the UI thread, or at once without a UI dispatcher or on the UI thread.
 		/// </summary>
-		/// <param name="action">The asynchronous code to run.</param>
-		/// <returns>A task that completes when the task of <paramref name="action"/> has completed.</returns>
 		public static Task RunAsync(Func<Task> action)
 		{
 			if (UIDispatcher == null || UIDispatcher.CheckAccess())
@@ -52,7 +42,7 @@ namespace Gardanix.Utilities
 		}
 
 		/// <summary>
-		/// Kept apart from <see cref="RunAsync"/>, so that running at once needs no dispatcher types.
+		/// Kept apart so that running at once needs no dispatcher types.
 		/// </summary>
 		private static Task InvokeOnUIAsync(Func<Task> action)
 		{

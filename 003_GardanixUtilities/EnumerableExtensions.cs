@@ -7,13 +7,6 @@ namespace Gardanix.Utilities
 	/// </summary>
 	public static class EnumerableExtensions
 	{
-		/// <summary>
-		/// Returns the last <paramref name="count"/> elements, or all elements if there are fewer.
-		/// </summary>
-		/// <typeparam name="T">The type of the elements.</typeparam>
-		/// <param name="source">The elements.</param>
-		/// <param name="count">The number of elements to return.</param>
-		/// <returns>The last elements, in their order.</returns>
 		public static IEnumerable<T> TakeLast<T>(this IEnumerable<T> source, int count)
 		{
 			var last = new Queue<T>();

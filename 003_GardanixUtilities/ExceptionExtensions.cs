@@ -9,11 +9,8 @@ namespace Gardanix.Utilities
 	public static class ExceptionExtensions
 	{
 		/// <summary>
-		/// Describes an exception with its message, type and stack trace, followed by the same for
-		/// each inner exception (all inner exceptions of an <see cref="AggregateException"/>).
+		/// Message, type and stack trace of the exception and, indented, of all inner exceptions.
 		/// </summary>
-		/// <param name="exception">The exception.</param>
-		/// <returns>The description.</returns>
 		public static string ToDetailledString(this Exception exception)
 		{
 			var builder = new StringBuilder();

@@ -5,9 +5,6 @@ namespace Gardanix.Utilities
 	/// </summary>
 	public interface ISelectable
 	{
-		/// <summary>
-		/// Gets or sets whether the object is selected.
-		/// </summary>
 		bool IsSelected { get; set; }
 	}
 }

@@ -8,10 +8,8 @@ namespace System.Windows.Controls
 	public static class ItemsControlExtensions
 	{
 		/// <summary>
-		/// Scrolls the ScrollViewer inside <paramref name="itemsControl"/> to the end. Does nothing
-		/// while the control's visual tree holds no ScrollViewer.
+		/// Scrolls the inner ScrollViewer to the end; does nothing if there is none.
 		/// </summary>
-		/// <param name="itemsControl">The control to scroll.</param>
 		public static void ScrollToBottom(this ItemsControl itemsControl)
 		{
 			VisualTreeFinder.GetChild<ScrollViewer>(itemsControl, false)?.ScrollToEnd();

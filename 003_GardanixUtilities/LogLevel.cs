@@ -5,19 +5,14 @@ namespace Gardanix.Utilities
 	/// </summary>
 	public enum LogLevel
 	{
-		/// <summary>Step-by-step tracing.</summary>
 		Trace,
 
-		/// <summary>Details for debugging.</summary>
 		Debug,
 
-		/// <summary>Normal operation.</summary>
 		Info,
 
-		/// <summary>Something went wrong, but work goes on.</summary>
 		Warning,
 
-		/// <summary>Something failed.</summary>
 		Error,
 	}
 }

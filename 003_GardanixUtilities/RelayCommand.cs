@@ -7,11 +7,6 @@ namespace Gardanix.Utilities
 	/// </summary>
 	public class RelayCommand : RelayCommand<object>
 	{
-		/// <summary>
-		/// Creates a command.
-		/// </summary>
-		/// <param name="execute">Runs when the command is executed.</param>
-		/// <param name="canExecute">Tells whether the command can be executed.</param>
 		public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
 			: base(execute, canExecute)
 		{

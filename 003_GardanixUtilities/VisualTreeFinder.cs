@@ -9,13 +9,8 @@ namespace Gardanix.Utilities
 	public static class VisualTreeFinder
 	{
 		/// <summary>
-		/// Finds the first element of type <typeparamref name="T"/> below
-		/// <paramref name="parent"/>, searching depth first.
+		/// Finds the first <typeparamref name="T"/> below <paramref name="parent"/>, depth first.
 		/// </summary>
-		/// <typeparam name="T">The type of the element to find.</typeparam>
-		/// <param name="parent">The element whose visual tree is searched.</param>
-		/// <param name="includeSelf">Whether <paramref name="parent"/> itself may be the result.</param>
-		/// <returns>The element found, or <c>null</c>.</returns>
 		public static T GetChild<T>(DependencyObject parent, bool includeSelf)
 			where T : DependencyObject
 		{

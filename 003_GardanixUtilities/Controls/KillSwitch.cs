@@ -4,20 +4,13 @@ using System.Windows.Media;
 namespace Gardanix.Controls.WPF
 {
 	/// <summary>
-	/// An emergency stop switch: a yellow square with a round button that is red when the switch
-	/// is triggered and grey when it is released.
+	/// An emergency stop switch: a yellow square whose button is red when triggered, grey when released.
 	/// </summary>
 	public class KillSwitch : FrameworkElement
 	{
-		/// <summary>
-		/// Identifies the <see cref="IsTriggered"/> dependency property.
-		/// </summary>
 		public static readonly DependencyProperty IsTriggeredProperty =
 			DependencyProperty.Register(nameof(IsTriggered), typeof(bool), typeof(KillSwitch), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
 
-		/// <summary>
-		/// Gets or sets whether the switch is triggered.
-		/// </summary>
 		public bool IsTriggered
 		{
 			get { return (bool)this.GetValue(IsTriggeredProperty); }
@@ -32,9 +25,6 @@ namespace Gardanix.Controls.WPF
 			return new Size(16, 16);
 		}
 
-		/// <summary>
-		/// Draws the yellow square and, inside it, the button in the colour of its state.
-		/// </summary>
 		protected override void OnRender(DrawingContext drawingContext)
 		{
 			double size = System.Math.Min(this.RenderSize.Width, this.RenderSize.Height);

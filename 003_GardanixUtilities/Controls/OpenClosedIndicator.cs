@@ -4,20 +4,13 @@ using System.Windows.Media;
 namespace Gardanix.Controls.WPF
 {
 	/// <summary>
-	/// A round lamp that shows whether something, such as a guard door, is open (red) or closed
-	/// (green).
+	/// A round lamp showing whether something, e.g. a guard door, is open (red) or closed (green).
 	/// </summary>
 	public class OpenClosedIndicator : FrameworkElement
 	{
-		/// <summary>
-		/// Identifies the <see cref="IsOpen"/> dependency property.
-		/// </summary>
 		public static readonly DependencyProperty IsOpenProperty =
 			DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(OpenClosedIndicator), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
 
-		/// <summary>
-		/// Gets or sets whether the lamp shows open.
-		/// </summary>
 		public bool IsOpen
 		{
 			get { return (bool)this.GetValue(IsOpenProperty); }
@@ -32,9 +25,6 @@ namespace Gardanix.Controls.WPF
 			return new Size(16, 16);
 		}
 
-		/// <summary>
-		/// Draws a circle filling the element, red when open and green when closed.
-		/// </summary>
 		protected override void OnRender(DrawingContext drawingContext)
 		{
 			double radius = System.Math.Min(this.RenderSize.Width, this.RenderSize.Height) / 2;

@@ -1,8 +1,5 @@
 namespace Gardanix.SRF.Diagnostic.Enumerations
 {
-	/// <summary>
-	/// The texts the device stores for a circuit.
-	/// </summary>
 	public enum CircuitText : byte
 	{
 		Name = 0,
@@ -11,9 +8,6 @@ namespace Gardanix.SRF.Diagnostic.Enumerations
 		MachinePosition = 3,
 	}
 
-	/// <summary>
-	/// The texts the device stores for a sensor.
-	/// </summary>
 	public enum SensorText : byte
 	{
 		Name = 0,

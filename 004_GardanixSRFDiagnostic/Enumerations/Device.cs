@@ -23,9 +23,6 @@ namespace Gardanix.SRF.Diagnostic.Enumerations
 		ConnectionBoxPattern = 0xF1,
 	}
 
-	/// <summary>
-	/// Extensions of <see cref="Device"/>.
-	/// </summary>
 	public static class DeviceExtensions
 	{
 		/// <summary>

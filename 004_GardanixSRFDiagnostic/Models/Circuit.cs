@@ -8,9 +8,6 @@ using Gardanix.Utilities;
 
 namespace Gardanix.SRF.Diagnostic.Models
 {
-	/// <summary>
-	/// A circuit of sensors, read from and written to the device.
-	/// </summary>
 	public class Circuit : ObservableObject
 	{
 		private readonly ICommunicationService _communicationService;

@@ -8,9 +8,6 @@ using Gardanix.Utilities;
 
 namespace Gardanix.SRF.Diagnostic.Models
 {
-	/// <summary>
-	/// A sensor of a circuit, read from and written to the device.
-	/// </summary>
 	public class Sensor : ObservableObject
 	{
 		private readonly ICommunicationService _communicationService;

@@ -29,9 +29,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		protected override byte[] GetContent() => new[] { CircuitID };
 	}
 
-	/// <summary>
-	/// Reads a text of a circuit.
-	/// </summary>
 	public class CircuitTextReadRequest : Request, IReadRequest
 	{
 		public CircuitTextReadRequest() : base(Command.CircuitTextRead) { }
@@ -43,9 +40,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		protected override byte[] GetContent() => new[] { CircuitID, (byte)Text };
 	}
 
-	/// <summary>
-	/// Writes a text of a circuit.
-	/// </summary>
 	public class CircuitTextWriteRequest : Request, IWriteRequest
 	{
 		public CircuitTextWriteRequest() : base(Command.CircuitTextWrite) { }

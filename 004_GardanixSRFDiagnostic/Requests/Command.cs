@@ -1,8 +1,5 @@
 namespace Gardanix.SRF.Diagnostic.Requests
 {
-	/// <summary>
-	/// Command byte of a request.
-	/// </summary>
 	public enum Command : byte
 	{
 		CircuitLengthsRead = 0x10,

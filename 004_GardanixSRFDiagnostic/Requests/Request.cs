@@ -18,9 +18,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		RequestPacket GetPacket();
 	}
 
-	/// <summary>
-	/// Base of the requests: a command and its content.
-	/// </summary>
 	public abstract class Request
 	{
 		protected Request(Command command)

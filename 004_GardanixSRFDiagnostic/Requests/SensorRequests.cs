@@ -4,9 +4,6 @@ using Gardanix.SRF.Diagnostic.Enumerations;
 
 namespace Gardanix.SRF.Diagnostic.Requests
 {
-	/// <summary>
-	/// Base of the requests that address one sensor of one circuit.
-	/// </summary>
 	public abstract class SensorRequest : Request
 	{
 		protected SensorRequest(Command command) : base(command) { }
@@ -18,9 +15,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		protected override byte[] GetContent() => new[] { CircuitID, SensorID };
 	}
 
-	/// <summary>
-	/// Reads a sensor's <see cref="Structures.SensorData"/>.
-	/// </summary>
 	public class SensorDataReadRequest : SensorRequest, IReadRequest
 	{
 		public SensorDataReadRequest() : base(Command.SensorDataRead) { }
@@ -34,17 +28,11 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		public DoorOpenCountReadRequest() : base(Command.DoorOpenCountRead) { }
 	}
 
-	/// <summary>
-	/// Sets a sensor's door opening counter to 0.
-	/// </summary>
 	public class DoorOpenCountResetRequest : SensorRequest, IWriteRequest
 	{
 		public DoorOpenCountResetRequest() : base(Command.DoorOpenCountReset) { }
 	}
 
-	/// <summary>
-	/// Reads a text of a sensor.
-	/// </summary>
 	public class SensorTextReadRequest : SensorRequest, IReadRequest
 	{
 		public SensorTextReadRequest() : base(Command.SensorTextRead) { }
@@ -54,9 +42,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		protected override byte[] GetContent() => base.GetContent().Concat(new[] { (byte)Text }).ToArray();
 	}
 
-	/// <summary>
-	/// Writes a text of a sensor.
-	/// </summary>
 	public class SensorTextWriteRequest : SensorRequest, IWriteRequest
 	{
 		public SensorTextWriteRequest() : base(Command.SensorTextWrite) { }

@@ -16,9 +16,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		public DeviceTypeReadRequest() : base(Command.DeviceTypeRead) { }
 	}
 
-	/// <summary>
-	/// Reads the hardware version text.
-	/// </summary>
 	public class HardwareVersionReadRequest : Request, IReadRequest
 	{
 		public HardwareVersionReadRequest() : base(Command.HardwareVersionRead) { }
@@ -56,9 +53,6 @@ namespace Gardanix.SRF.Diagnostic.Requests
 		public ErrorDataPositionReadRequest() : base(Command.ErrorDataPositionRead) { }
 	}
 
-	/// <summary>
-	/// Reads the service data of an SCR controller.
-	/// </summary>
 	public class ScrServiceDataReadRequest : Request, IReadRequest
 	{
 		public ScrServiceDataReadRequest() : base(Command.ScrServiceDataRead) { }

@@ -1,8 +1,5 @@
 namespace Gardanix.SRF.Diagnostic.Results
 {
-	/// <summary>
-	/// The switch cycle counters of an SCR controller.
-	/// </summary>
 	public class ScrCountsResult
 	{
 		public ScrCountsResult(uint safetyRelaySwitchCycleCount, uint externalFeedbackCircuitSwitchCycleCount)

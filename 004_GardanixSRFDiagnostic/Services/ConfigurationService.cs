@@ -6,9 +6,6 @@ using Gardanix.SRF.Diagnostic.Requests;
 
 namespace Gardanix.SRF.Diagnostic.Services
 {
-	/// <summary>
-	/// Reads and writes the device's configuration.
-	/// </summary>
 	public class ConfigurationService
 	{
 		private readonly ICommunicationService _communicationService;

@@ -29,8 +29,6 @@ namespace Gardanix.SRF.Diagnostic.Services
 		private readonly ScrServiceDataService _scrServiceDataService;
 		private CancellationTokenSource _cancellationTokenSource;
 
-		/// <param name="circuits">The circuits whose sensors are refreshed.</param>
-		/// <param name="shouldPauseFunction">While this holds, no request is sent.</param>
 		public DataRefreshService(IEnumerable<Circuit> circuits, Func<bool> shouldPauseFunction, ICommunicationService communicationService, ScrServiceDataService scrServiceDataService)
 		{
 			_circuits = circuits?.ToArray() ?? throw new ArgumentNullException(nameof(circuits));
@@ -69,7 +67,6 @@ namespace Gardanix.SRF.Diagnostic.Services
 
 		private async Task RunAsync(CancellationToken token)
 		{
-			Configuration configuration = null;
 			try
 			{
 				while (!token.IsCancellationRequested)
@@ -77,12 +74,19 @@ namespace Gardanix.SRF.Diagnostic.Services
 					try
 					{
 						await WaitWhilePausedAsync(token);
-						configuration = configuration ?? await new ConfigurationService(_communicationService).GetConfigurationAsync();
+						var configuration = await new ConfigurationService(_communicationService).GetConfigurationAsync();
 
 						foreach (var sensor in _circuits.SelectMany(circuit => circuit.Sensors.ToArray()))
 						{
 							await WaitWhilePausedAsync(token);
-							await sensor.RefreshDataAsync();
+							try
+							{
+								await sensor.RefreshDataAsync();
+							}
+							catch (Exception ex) when (!(ex is OperationCanceledException))
+							{
+								this.Log(ex, LogLevel.Warning);
+							}
 						}
 
 						bool mismatchDetected = false;

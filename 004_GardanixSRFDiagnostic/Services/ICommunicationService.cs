@@ -23,9 +23,6 @@ namespace Gardanix.SRF.Diagnostic.Services
 		/// </summary>
 		bool CanConnect { get; }
 
-		/// <summary>
-		/// The serial ports present.
-		/// </summary>
 		IEnumerable<string> AvailablePorts { get; }
 
 		/// <summary>
@@ -48,9 +45,6 @@ namespace Gardanix.SRF.Diagnostic.Services
 		/// </summary>
 		void Disconnect();
 
-		/// <summary>
-		/// Reads the list of present ports again.
-		/// </summary>
 		void UpdatePorts();
 
 		/// <summary>
@@ -58,24 +52,12 @@ namespace Gardanix.SRF.Diagnostic.Services
 		/// </summary>
 		Task<string> GetStringAsync(IReadRequest request);
 
-		/// <summary>
-		/// Reads one byte.
-		/// </summary>
 		Task<byte> GetByteAsync(IReadRequest request);
 
-		/// <summary>
-		/// Reads the content of the data response.
-		/// </summary>
 		Task<byte[]> GetBytesAsync(IReadRequest request);
 
-		/// <summary>
-		/// Reads a sensor's live data.
-		/// </summary>
 		Task<SensorData> GetSensorDataAsync(SensorDataReadRequest request);
 
-		/// <summary>
-		/// Reads a sensor's door opening counter.
-		/// </summary>
 		Task<uint> GetDoorOpenCountAsync(DoorOpenCountReadRequest request);
 
 		/// <summary>

@@ -15,7 +15,6 @@ namespace Gardanix.SRF.Diagnostic.Services
 	{
 		private readonly Func<bool> _condition;
 
-		/// <param name="condition">Reading goes on while this holds.</param>
 		public ResponseParsingService(Func<bool> condition)
 		{
 			_condition = condition ?? throw new ArgumentNullException(nameof(condition));

@@ -6,9 +6,6 @@ using Gardanix.SRF.Diagnostic.Structures;
 
 namespace Gardanix.SRF.Diagnostic.Services
 {
-	/// <summary>
-	/// Reads the service data and counters of an SCR controller.
-	/// </summary>
 	public class ScrServiceDataService
 	{
 		private readonly ICommunicationService _communicationService;

@@ -1,8 +1,5 @@
 namespace Gardanix.SRF.Diagnostic.Structures
 {
-	/// <summary>
-	/// A frame received from the device.
-	/// </summary>
 	public interface IResponsePacket
 	{
 		/// <summary>

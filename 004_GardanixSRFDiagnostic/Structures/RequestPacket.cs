@@ -3,9 +3,6 @@ using Gardanix.SRF.Diagnostic.Requests;
 
 namespace Gardanix.SRF.Diagnostic.Structures
 {
-	/// <summary>
-	/// A request frame sent to the device.
-	/// </summary>
 	public class RequestPacket
 	{
 		public RequestPacket(Command command, byte[] content)

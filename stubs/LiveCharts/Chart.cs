@@ -1,35 +1,26 @@
 // Stand-in for LiveCharts (WPF): the chart controls. They keep series, axes and visual elements
-// as bindable properties but do not plot anything: a chart renderer is not rebuilt. A chart
-// draws only a plain placeholder, a thin frame with its series' titles.
-using System.Globalization;
-using System.Linq;
+// as bindable properties but draw nothing: a chart renderer is not rebuilt.
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using LiveCharts.Definitions.Charts;
 
 namespace LiveCharts.Wpf.Charts.Base
 {
-    /// <summary>Base of the chart controls (stand-in: draws a placeholder only).</summary>
+    /// <summary>Base of the chart controls (stand-in: draws nothing).</summary>
     public abstract class Chart : Control
     {
-        /// <summary>Identifies <see cref="UpdaterState"/>.</summary>
         public static readonly DependencyProperty UpdaterStateProperty = DependencyProperty.Register(
             nameof(UpdaterState), typeof(UpdaterState), typeof(Chart), new PropertyMetadata(UpdaterState.Running));
 
-        /// <summary>Identifies <see cref="Series"/>.</summary>
         public static readonly DependencyProperty SeriesProperty = DependencyProperty.Register(
-            nameof(Series), typeof(SeriesCollection), typeof(Chart), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+            nameof(Series), typeof(SeriesCollection), typeof(Chart), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="AxisX"/>.</summary>
         public static readonly DependencyProperty AxisXProperty = DependencyProperty.Register(
             nameof(AxisX), typeof(AxesCollection), typeof(Chart), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="AxisY"/>.</summary>
         public static readonly DependencyProperty AxisYProperty = DependencyProperty.Register(
             nameof(AxisY), typeof(AxesCollection), typeof(Chart), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="VisualElements"/>.</summary>
         public static readonly DependencyProperty VisualElementsProperty = DependencyProperty.Register(
             nameof(VisualElements), typeof(VisualElementsCollection), typeof(Chart), new PropertyMetadata(null));
 
@@ -49,7 +40,6 @@ namespace LiveCharts.Wpf.Charts.Base
             set => SetValue(UpdaterStateProperty, value);
         }
 
-        /// <summary>The series shown.</summary>
         public SeriesCollection Series
         {
             get => (SeriesCollection)GetValue(SeriesProperty);
@@ -76,30 +66,12 @@ namespace LiveCharts.Wpf.Charts.Base
             get => (VisualElementsCollection)GetValue(VisualElementsProperty);
             set => SetValue(VisualElementsProperty, value);
         }
-
-        /// <summary>Draws the placeholder: a thin frame and the series' titles.</summary>
-        protected override void OnRender(DrawingContext drawingContext)
-        {
-            base.OnRender(drawingContext);
-
-            var bounds = new Rect(RenderSize);
-            drawingContext.DrawRectangle(Brushes.Transparent, new Pen(Brushes.LightGray, 1), bounds);
-
-            string titles = string.Join(", ", (Series ?? new SeriesCollection()).Select(series => series.Title).Where(title => !string.IsNullOrEmpty(title)));
-            if (titles.Length == 0)
-                return;
-
-            var text = new FormattedText(titles, CultureInfo.CurrentUICulture, FlowDirection,
-                                         new Typeface(FontFamily, FontStyle, FontWeight, FontStretch), FontSize,
-                                         Brushes.Gray, VisualTreeHelper.GetDpi(this).PixelsPerDip);
-            drawingContext.DrawText(text, new Point(4, 4));
-        }
     }
 }
 
 namespace LiveCharts.Wpf
 {
-    /// <summary>A chart with X and Y axes (stand-in: draws a placeholder only).</summary>
+    /// <summary>A chart with X and Y axes (stand-in: draws nothing).</summary>
     public class CartesianChart : Charts.Base.Chart
     {
     }

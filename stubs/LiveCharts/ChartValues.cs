@@ -18,7 +18,6 @@ namespace LiveCharts
         /// <summary>The chart follows data changes (the default).</summary>
         Running,
 
-        /// <summary>The chart holds still.</summary>
         Paused,
     }
 }

@@ -8,7 +8,6 @@ using LiveCharts.Wpf;
 
 namespace LiveCharts.Definitions.Charts
 {
-    /// <summary>The visual elements of a chart.</summary>
     public class VisualElementsCollection : ObservableCollection<VisualElement>
     {
     }
@@ -16,10 +15,8 @@ namespace LiveCharts.Definitions.Charts
 
 namespace LiveCharts.Helpers
 {
-    /// <summary>Helpers for chart collections.</summary>
     public static class Extensions
     {
-        /// <summary>Adds each of <paramref name="items"/> to <paramref name="collection"/>, in order.</summary>
         public static void AddRange(this VisualElementsCollection collection, IEnumerable<VisualElement> items)
         {
             if (collection == null)

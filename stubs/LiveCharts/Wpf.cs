@@ -8,14 +8,11 @@ using System.Windows;
 
 namespace LiveCharts.Wpf
 {
-    /// <summary>Base of the series types.</summary>
     public abstract class Series : Freezable
     {
-        /// <summary>Identifies <see cref="Values"/>.</summary>
         public static readonly DependencyProperty ValuesProperty = DependencyProperty.Register(
             nameof(Values), typeof(IEnumerable), typeof(Series), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="Title"/>.</summary>
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(
             nameof(Title), typeof(string), typeof(Series), new PropertyMetadata(null));
 
@@ -26,7 +23,6 @@ namespace LiveCharts.Wpf
             set => SetValue(ValuesProperty, value);
         }
 
-        /// <summary>The series' name, e.g. for a legend.</summary>
         public string Title
         {
             get => (string)GetValue(TitleProperty);
@@ -34,44 +30,33 @@ namespace LiveCharts.Wpf
         }
     }
 
-    /// <summary>A series drawn as a line through its points.</summary>
     public class LineSeries : Series
     {
-        /// <inheritdoc />
         protected override Freezable CreateInstanceCore() => new LineSeries();
     }
 
-    /// <summary>The series of a chart.</summary>
     public class SeriesCollection : FreezableCollection<Series>
     {
-        /// <inheritdoc />
         protected override Freezable CreateInstanceCore() => new SeriesCollection();
     }
 
-    /// <summary>An axis of a chart.</summary>
     public class Axis : Freezable
     {
-        /// <summary>Identifies <see cref="Title"/>.</summary>
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(
             nameof(Title), typeof(string), typeof(Axis), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="LabelFormatter"/>.</summary>
         public static readonly DependencyProperty LabelFormatterProperty = DependencyProperty.Register(
             nameof(LabelFormatter), typeof(Func<double, string>), typeof(Axis), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="MinValue"/>.</summary>
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(
             nameof(MinValue), typeof(double), typeof(Axis), new PropertyMetadata(double.NaN));
 
-        /// <summary>Identifies <see cref="MaxValue"/>.</summary>
         public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(
             nameof(MaxValue), typeof(double), typeof(Axis), new PropertyMetadata(double.NaN));
 
-        /// <summary>Identifies <see cref="Separator"/>.</summary>
         public static readonly DependencyProperty SeparatorProperty = DependencyProperty.Register(
             nameof(Separator), typeof(Separator), typeof(Axis), new PropertyMetadata(null));
 
-        /// <summary>Identifies <see cref="ShowLabels"/>.</summary>
         public static readonly DependencyProperty ShowLabelsProperty = DependencyProperty.Register(
             nameof(ShowLabels), typeof(bool), typeof(Axis), new PropertyMetadata(true));
 
@@ -81,7 +66,6 @@ namespace LiveCharts.Wpf
             SetValue(SeparatorProperty, new Separator());
         }
 
-        /// <summary>The axis' title.</summary>
         public string Title
         {
             get => (string)GetValue(TitleProperty);
@@ -116,28 +100,22 @@ namespace LiveCharts.Wpf
             set => SetValue(SeparatorProperty, value);
         }
 
-        /// <summary>Whether the axis shows its labels.</summary>
         public bool ShowLabels
         {
             get => (bool)GetValue(ShowLabelsProperty);
             set => SetValue(ShowLabelsProperty, value);
         }
 
-        /// <inheritdoc />
         protected override Freezable CreateInstanceCore() => new Axis();
     }
 
-    /// <summary>The axes of one direction of a chart.</summary>
     public class AxesCollection : FreezableCollection<Axis>
     {
-        /// <inheritdoc />
         protected override Freezable CreateInstanceCore() => new AxesCollection();
     }
 
-    /// <summary>The separator lines of an axis.</summary>
     public class Separator : Freezable
     {
-        /// <summary>Identifies <see cref="Step"/>.</summary>
         public static readonly DependencyProperty StepProperty = DependencyProperty.Register(
             nameof(Step), typeof(double), typeof(Separator), new PropertyMetadata(double.NaN));
 
@@ -148,30 +126,24 @@ namespace LiveCharts.Wpf
             set => SetValue(StepProperty, value);
         }
 
-        /// <inheritdoc />
         protected override Freezable CreateInstanceCore() => new Separator();
     }
 
     /// <summary>A UI element placed on a chart at (<see cref="X"/>, <see cref="Y"/>) of the axes it names.</summary>
     public class VisualElement : FrameworkElement
     {
-        /// <summary>Identifies <see cref="X"/>.</summary>
         public static readonly DependencyProperty XProperty = DependencyProperty.Register(
             nameof(X), typeof(double), typeof(VisualElement), new PropertyMetadata(0d));
 
-        /// <summary>Identifies <see cref="Y"/>.</summary>
         public static readonly DependencyProperty YProperty = DependencyProperty.Register(
             nameof(Y), typeof(double), typeof(VisualElement), new PropertyMetadata(0d));
 
-        /// <summary>Identifies <see cref="AxisX"/>.</summary>
         public static readonly DependencyProperty AxisXProperty = DependencyProperty.Register(
             nameof(AxisX), typeof(int), typeof(VisualElement), new PropertyMetadata(0));
 
-        /// <summary>Identifies <see cref="AxisY"/>.</summary>
         public static readonly DependencyProperty AxisYProperty = DependencyProperty.Register(
             nameof(AxisY), typeof(int), typeof(VisualElement), new PropertyMetadata(0));
 
-        /// <summary>Identifies <see cref="UIElement"/>.</summary>
         public static readonly DependencyProperty UIElementProperty = DependencyProperty.Register(
             nameof(UIElement), typeof(UIElement), typeof(VisualElement), new PropertyMetadata(null));
 
@@ -203,7 +175,6 @@ namespace LiveCharts.Wpf
             set => SetValue(AxisYProperty, value);
         }
 
-        /// <summary>The element to show.</summary>
         public UIElement UIElement
         {
             get => (UIElement)GetValue(UIElementProperty);

@@ -23,9 +23,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 		/// </summary>
 		public List<SensorState> Sensors { get; set; } = new List<SensorState>();
 
-		/// <summary>
-		/// The text the given <see cref="CircuitText"/> names.
-		/// </summary>
 		public string GetText(CircuitText text)
 		{
 			switch (text)
@@ -38,9 +35,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 			}
 		}
 
-		/// <summary>
-		/// Sets the text the given <see cref="CircuitText"/> names.
-		/// </summary>
 		public void SetText(CircuitText text, string value)
 		{
 			switch (text)
@@ -86,14 +80,8 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 		/// </summary>
 		public double Temperature { get; set; } = 25.0;
 
-		/// <summary>
-		/// How often the door was opened.
-		/// </summary>
 		public uint DoorOpenCount { get; set; }
 
-		/// <summary>
-		/// The text the given <see cref="SensorText"/> names.
-		/// </summary>
 		public string GetText(SensorText text)
 		{
 			switch (text)
@@ -104,9 +92,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 			}
 		}
 
-		/// <summary>
-		/// Sets the text the given <see cref="SensorText"/> names.
-		/// </summary>
 		public void SetText(SensorText text, string value)
 		{
 			switch (text)

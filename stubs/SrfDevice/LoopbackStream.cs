@@ -25,9 +25,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 			_output = output;
 		}
 
-		/// <summary>
-		/// Creates the two connected ends.
-		/// </summary>
 		public static void CreatePair(out LoopbackStream first, out LoopbackStream second)
 		{
 			var toSecond = new Pipe();

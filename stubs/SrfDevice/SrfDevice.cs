@@ -38,9 +38,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 		/// </summary>
 		public object SyncRoot { get; } = new object();
 
-		/// <summary>
-		/// The controller type.
-		/// </summary>
 		public Device Device { get; set; } = Device.Srf;
 
 		public string HardwareVersion { get; set; } = string.Empty;
@@ -68,9 +65,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 			}
 		}
 
-		/// <summary>
-		/// Seconds without valid sensor data.
-		/// </summary>
 		public byte InvalidDataSeconds { get; set; }
 
 		/// <summary>
@@ -195,7 +189,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 		/// Connects a program to this device over an in-memory line and serves it until the
 		/// program side is closed or <paramref name="token"/> is cancelled.
 		/// </summary>
-		/// <returns>The program's end of the line.</returns>
 		public Stream Connect(CancellationToken token = default(CancellationToken))
 		{
 			LoopbackStream.CreatePair(out var programSide, out var deviceSide);
@@ -242,9 +235,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 			}
 		}
 
-		/// <summary>
-		/// The frame answering one request.
-		/// </summary>
 		private byte[] Answer(byte number, Command command, byte[] content, bool isValid)
 		{
 			RequestSuccess state;

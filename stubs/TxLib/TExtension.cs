@@ -17,22 +17,18 @@ namespace Unclassified.TxLib
     [MarkupExtensionReturnType(typeof(string))]
     public sealed class TExtension : MarkupExtension
     {
-        /// <summary>Creates the extension; set <see cref="Key"/>.</summary>
         public TExtension()
         {
         }
 
-        /// <summary>Creates the extension for <paramref name="key"/>.</summary>
         public TExtension(string key)
         {
             Key = key;
         }
 
-        /// <summary>The dictionary key of the text.</summary>
         [ConstructorArgument("key")]
         public string Key { get; set; }
 
-        /// <inheritdoc />
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             var target = serviceProvider?.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
@@ -69,16 +65,12 @@ namespace Unclassified.TxLib
             Key = key;
         }
 
-        /// <summary>The shared instance for <paramref name="key"/>.</summary>
         public static TxText For(string key) => Instances.GetOrAdd(key, k => new TxText(k));
 
-        /// <summary>The dictionary key.</summary>
         public string Key { get; }
 
-        /// <summary>The key's text in the current UI culture.</summary>
         public string Text => Tx.T(Key);
 
-        /// <inheritdoc />
         public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -48,12 +48,9 @@ namespace Gardanix.SRF.Diagnostic.Tests
 				Assert.True(circuit.ResetOpeningsCommand.CanExecute(sensor));
 
 				circuit.ResetOpeningsCommand.Execute(sensor);
-				for (int i = 0; i < 100 && sensor.Openings != 0; i++)
-					await Task.Delay(50);
+				await ViewModelTests.WaitUntilAsync(() => sensor.Openings == 0 && !circuit.IsBusy);
 
-				Assert.Equal(0u, sensor.Openings);
 				Assert.Equal(0u, device.Circuits[0].Sensors[0].DoorOpenCount);
-				Assert.False(circuit.IsBusy);
 			}
 		}
 
@@ -63,19 +60,22 @@ namespace Gardanix.SRF.Diagnostic.Tests
 			var device = SrfDevice.CreateDefault();
 			using (var communication = new LoopbackCommunicationService(device))
 			{
-				var circuit = await LoadAsync(communication, new RecordingDialogService());
-				var edit = new EditCircuitViewModel(circuit.ModelObject, () => true, new RecordingDialogService());
-				bool committed = false;
-				edit.CommittedChanges += (sender, e) => committed = true;
+				var dialogService = new RecordingDialogService();
+				var circuit = await LoadAsync(communication, dialogService);
+				circuit.EditCommand.Execute(null);
+				var edit = Assert.IsType<EditCircuitViewModel>(dialogService.Windows.Single());
+				bool closeRequested = false;
+				edit.CloseRequested += (sender, e) => closeRequested = true;
 				edit.Info = "Neue Info";
 				edit.Sensors[2].Name = "Not-Halt";
 
-				await edit.CommitAsync();
+				edit.OKCommand.Execute(null);
+				await ViewModelTests.WaitUntilAsync(() => closeRequested && !circuit.IsBusy);
 
-				Assert.True(committed);
 				Assert.Equal("Neue Info", device.Circuits[0].Info);
 				Assert.Equal("Not-Halt", device.Circuits[0].Sensors[2].Name);
 				Assert.Equal("Neue Info", circuit.Info);
+				Assert.Empty(dialogService.Errors);
 			}
 		}
 	}

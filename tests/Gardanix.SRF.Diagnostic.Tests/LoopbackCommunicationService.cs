@@ -27,6 +27,8 @@ namespace Gardanix.SRF.Diagnostic.Tests
 		private readonly Subject<IResponsePacket> _subject = new Subject<IResponsePacket>();
 		private readonly Stream _stream;
 		private readonly IDisposable _subscription;
+		private int _pending;
+		private volatile bool _disposed;
 
 		public LoopbackCommunicationService(SrfDevice device)
 		{
@@ -44,7 +46,7 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public bool IsConnected => true;
 
-		public async Task<byte[]> GetBytesAsync(IReadRequest request) => ((ResponsePacket)await Sender.SendRequestAsync(request)).Content;
+		public async Task<byte[]> GetBytesAsync(IReadRequest request) => ((ResponsePacket)await SendAsync(() => Sender.SendRequestAsync(request))).Content;
 
 		public async Task<string> GetStringAsync(IReadRequest request) =>
 			Encoding.GetEncoding(Parameters.CodePage).GetString((await GetBytesAsync(request)).TakeWhile(b => b != 0 && b != 255).ToArray());
@@ -55,7 +57,26 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public async Task<uint> GetDoorOpenCountAsync(DoorOpenCountReadRequest request) => BitConverter.ToUInt32((await GetBytesAsync(request)).Take(4).Reverse().ToArray(), 0);
 
-		public Task SendRequestAsync(IWriteRequest request) => Sender.SendRequestAsync(request);
+		public Task SendRequestAsync(IWriteRequest request) => SendAsync(async () => { await Sender.SendRequestAsync(request); return 0; });
+
+		/// <summary>
+		/// Counts the requests in flight, so that <see cref="Dispose"/> lets them end instead of leaving the
+		/// sender's shared semaphore to their timeouts; after it, requests fail at once.
+		/// </summary>
+		private async Task<T> SendAsync<T>(Func<Task<T>> send)
+		{
+			Interlocked.Increment(ref _pending);
+			try
+			{
+				if (_disposed)
+					throw new ObjectDisposedException(nameof(LoopbackCommunicationService));
+				return await send();
+			}
+			finally
+			{
+				Interlocked.Decrement(ref _pending);
+			}
+		}
 
 		public async Task<DateTime> GetTimestampAsync() => (DateTime)new TimeStamp { Bytes = await GetBytesAsync(new TimestampReadRequest()) };
 
@@ -69,6 +90,8 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public void Dispose()
 		{
+			_disposed = true;
+			SpinWait.SpinUntil(() => Volatile.Read(ref _pending) == 0, TimeSpan.FromSeconds(5));
 			_subscription.Dispose();
 			_cancellation.Cancel();
 		}

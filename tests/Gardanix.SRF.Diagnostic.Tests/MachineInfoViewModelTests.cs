@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Gardanix.SRF.Diagnostic.Results;
 using Gardanix.SRF.Diagnostic.Services;
 using Gardanix.SRF.Diagnostic.Stubs;
 using Gardanix.SRF.Diagnostic.WPF.ViewModels;
@@ -62,6 +63,51 @@ namespace Gardanix.SRF.Diagnostic.Tests
 				Assert.Single(dialogService.Questions);
 				Assert.Equal(new byte[] { 3, 2 }, device.CircuitLengths);
 				Assert.True(dialogService.Info.Task.IsCompleted);
+				Assert.Empty(dialogService.Errors);
+			}
+		}
+
+		[Fact]
+		public async Task SensorCountNoticeFollowsDevice()
+		{
+			var device = SrfDevice.CreateDefault();
+			using (var viewModel = Create(device, out var communication, out var dialogService))
+			using (communication)
+			{
+				bool? notice = null;
+				viewModel.WantsToShowSensorCountDifferenceNotice += (sender, show) => notice = show;
+				await viewModel.RefreshCircuitsAsync(null);
+
+				lock (device.SyncRoot)
+					device.Circuits[0].Sensors.RemoveAt(2);
+				await ViewModelTests.WaitUntilAsync(() => notice == true);
+
+				await new ConfigurationService(communication).WriteCircuitLengthsAsync(new byte[] { 2, 2 });
+				await ViewModelTests.WaitUntilAsync(() => notice == false);
+			}
+		}
+
+		[Fact]
+		public async Task ScrTabShowsLiveDataAndReadsCountsBackAfterReset()
+		{
+			var device = SrfDevice.CreateDefault();
+			using (var viewModel = Create(device, out var communication, out var dialogService))
+			using (communication)
+			{
+				await viewModel.RefreshCircuitsAsync(null);
+				var scrTab = viewModel.ScrServiceDataWindowViewModel;
+				await ViewModelTests.WaitUntilAsync(() => scrTab.ScrServiceData != null && scrTab.ExternalFeedbackCircuitSwitchCycleCount != 0);
+				Assert.Equal(device.ScrVoltage, scrTab.SupplyVoltageChartValues.Last().Value, 1);
+				viewModel.DataRefreshService.Stop();
+				await Task.Delay(500);
+				device.ScrCounts = new ScrCountsResult(device.ScrCounts.SafetyRelaySwitchCycleCount + 1, 412);
+				dialogService.Answer = 0;
+
+				scrTab.ResetExternalFeedbackCicuitSwitchCycleCountCommand.Execute(null);
+				await ViewModelTests.WaitUntilAsync(() => scrTab.SafetyRelaySwitchCycleCount == device.ScrCounts.SafetyRelaySwitchCycleCount);
+
+				Assert.Equal(0u, device.ScrCounts.ExternalFeedbackCircuitSwitchCycleCount);
+				Assert.Equal(0u, scrTab.ExternalFeedbackCircuitSwitchCycleCount);
 				Assert.Empty(dialogService.Errors);
 			}
 		}

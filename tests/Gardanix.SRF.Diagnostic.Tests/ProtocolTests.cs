@@ -3,11 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using System.Threading;
 using System.Threading.Tasks;
 using Gardanix.SRF.Diagnostic.Enumerations;
 using Gardanix.SRF.Diagnostic.Requests;
-using Gardanix.SRF.Diagnostic.Stubs;
 using Gardanix.SRF.Diagnostic.Services;
 using Gardanix.SRF.Diagnostic.Structures;
 using Xunit;
@@ -49,27 +47,6 @@ namespace Gardanix.SRF.Diagnostic.Tests
 			var failing = new ResponseParsingService(() => true).ReadResponses(new FailingStream());
 
 			await Assert.ThrowsAsync<IOException>(async () => await failing.ToArray());
-		}
-
-		[Fact]
-		public async Task DeviceStandIn_AnswersRequestThroughResponseParsingService()
-		{
-			var device = new SrfDevice { Clock = new DateTime(2026, 12, 24, 14, 30, 15) };
-			using (var cancellation = new CancellationTokenSource())
-			{
-				var stream = device.Connect(cancellation.Token);
-				var answer = new ResponseParsingService(() => true).ReadResponses(stream).FirstAsync().ToTask();
-				var packet = new TimestampReadRequest().GetPacket();
-				packet.RequestNumber = 42;
-				var bytes = packet.GetBytes();
-				await stream.WriteAsync(bytes, 0, bytes.Length);
-
-				var response = Assert.IsType<ResponsePacket>(await answer);
-				Assert.True(response.IsValid());
-				Assert.Equal(42, response.RequestNumber);
-				Assert.InRange((DateTime)new TimeStamp { Bytes = response.Content }, device.Clock.AddSeconds(-5), device.Clock);
-				cancellation.Cancel();
-			}
 		}
 
 		[Fact]

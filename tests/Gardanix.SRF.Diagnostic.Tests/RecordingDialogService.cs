@@ -47,6 +47,8 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public Task<string> ShowSaveFileDialogAsync(string title, string initialDirectory, string filter, string fileName) => throw new NotSupportedException();
 
-		public void ShowWindow(object viewModel) => throw new NotSupportedException();
+		public List<object> Windows { get; } = new List<object>();
+
+		public void ShowWindow(object viewModel) => Windows.Add(viewModel);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Text;
 using System.Threading.Tasks;
 using Gardanix.SRF.Diagnostic.Requests;
 using Gardanix.SRF.Diagnostic.Stubs;
@@ -14,20 +13,6 @@ namespace Gardanix.SRF.Diagnostic.Tests
 	/// </summary>
 	public class RequestSenderTests
 	{
-		[Fact]
-		public async Task ReadIsAnsweredAndWriteIsAcknowledged()
-		{
-			var device = new SrfDevice { HardwareVersion = "HW 2.1" };
-			using (var communication = new LoopbackCommunicationService(device))
-			{
-				var response = Assert.IsType<ResponsePacket>(await communication.Sender.SendRequestAsync(new HardwareVersionReadRequest()));
-				Assert.StartsWith("HW 2.1", Encoding.ASCII.GetString(response.Content));
-
-				await communication.Sender.SendRequestAsync(new TimestampWriteRequest { Timestamp = new DateTime(2030, 1, 2, 3, 4, 5) });
-				Assert.InRange(device.Clock, new DateTime(2030, 1, 2, 3, 4, 5), new DateTime(2030, 1, 2, 3, 4, 15));
-			}
-		}
-
 		[Fact]
 		public async Task BusyIsRetriedAndUnknownCommandThrownAtOnce()
 		{

@@ -23,7 +23,7 @@ namespace Gardanix.SRF.Diagnostic.Tests
 	/// </summary>
 	public class ViewModelTests
 	{
-		private static async Task WaitUntilAsync(Func<bool> condition)
+		internal static async Task WaitUntilAsync(Func<bool> condition)
 		{
 			for (int i = 0; i < 200 && !condition(); i++)
 				await Task.Delay(50);

@@ -146,14 +146,13 @@ namespace Gardanix.SRF.Diagnostic.WPF.Behaviors
             CartesianChart chart
         )
         {
-            // Null when the property has been cleared; the Any call below would then throw.
             IEnumerable<SensorViewModel> sensorCollection = GetSensors(chart);
 
             //Clear old sensor visualizations.
             chart.VisualElements.Clear();
 
             //Abort if no sensors to show
-            if(!sensorCollection.Any())
+            if(sensorCollection == null || !sensorCollection.Any())
             {
                 return;
             }

@@ -24,14 +24,6 @@ namespace Gardanix.SRF.Diagnostic.WPF.Models
 			return this.Culture?.GetHashCode() ?? 0;
 		}
 
-		/// <summary>
-		/// Returns the culture's native name, as a language box shows it.
-		/// </summary>
-		public override string ToString()
-		{
-			return this.Culture?.NativeName ?? string.Empty;
-		}
-
 		public static bool operator ==(Language left, Language right)
 		{
 			return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);

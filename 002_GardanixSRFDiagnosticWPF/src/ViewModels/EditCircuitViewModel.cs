@@ -30,7 +30,6 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 		{
 			this.Circuit = circuit ?? throw new ArgumentNullException(nameof(circuit));
 			this.IsConnected = isConnected ?? throw new ArgumentNullException(nameof(isConnected));
-			this.DialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
 
 			this.name = circuit.Name;
 			this.info = circuit.Info;
@@ -150,8 +149,6 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 		protected Circuit Circuit { get; }
 
 		protected Func<bool> IsConnected { get; }
-
-		protected IDialogService DialogService { get; }
 
 		/// <summary>
 		/// The editable texts of one sensor.

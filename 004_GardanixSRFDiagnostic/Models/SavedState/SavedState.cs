@@ -8,9 +8,6 @@ namespace Gardanix.SRF.Diagnostic.Models.SavedState
 		public Circuit[] Circuits { get; set; } = new Circuit[0];
 	}
 
-	/// <summary>
-	/// The texts of a circuit in a saved state.
-	/// </summary>
 	public class Circuit
 	{
 		public byte ID { get; set; }
@@ -26,9 +23,6 @@ namespace Gardanix.SRF.Diagnostic.Models.SavedState
 		public Sensor[] Sensors { get; set; } = new Sensor[0];
 	}
 
-	/// <summary>
-	/// The texts of a sensor in a saved state.
-	/// </summary>
 	public class Sensor
 	{
 		public byte ID { get; set; }
