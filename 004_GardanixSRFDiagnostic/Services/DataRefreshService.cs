@@ -67,6 +67,7 @@ namespace Gardanix.SRF.Diagnostic.Services
 
 		private async Task RunAsync(CancellationToken token)
 		{
+			Device? device = null;
 			try
 			{
 				while (!token.IsCancellationRequested)
@@ -74,7 +75,9 @@ namespace Gardanix.SRF.Diagnostic.Services
 					try
 					{
 						await WaitWhilePausedAsync(token);
-						var configuration = await new ConfigurationService(_communicationService).GetConfigurationAsync();
+						// The circuit lengths may be written while this runs, so they are read in every cycle.
+						device = device ?? (Device)await _communicationService.GetByteAsync(new DeviceTypeReadRequest());
+						byte[] circuitLengths = await _communicationService.GetBytesAsync(new CircuitLengthsReadRequest());
 
 						foreach (var sensor in _circuits.SelectMany(circuit => circuit.Sensors.ToArray()))
 						{
@@ -94,14 +97,14 @@ namespace Gardanix.SRF.Diagnostic.Services
 						{
 							await WaitWhilePausedAsync(token);
 							byte count = await _communicationService.GetByteAsync(new SensorCountReadRequest { CircuitID = circuit.ID });
-							mismatchDetected |= count != configuration.CircuitLengths.ElementAtOrDefault(circuit.ID);
+							mismatchDetected |= count != circuitLengths.ElementAtOrDefault(circuit.ID);
 						}
 						SensorCountMismatchDetected?.Invoke(this, new SensorCountMismatchEventArgs(mismatchDetected));
 
 						await WaitWhilePausedAsync(token);
 						InvalidDataTimeReceived?.Invoke(this, await _communicationService.GetByteAsync(new InvalidDataTimeReadRequest()));
 
-						if (configuration.Device.IsScrDi())
+						if (device.Value.IsScrDi())
 						{
 							await WaitWhilePausedAsync(token);
 							ScrServiceDataReceived?.Invoke(this, await _scrServiceDataService.GetServiceDataAsync());

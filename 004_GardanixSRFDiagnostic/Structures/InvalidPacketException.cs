@@ -10,9 +10,6 @@ namespace Gardanix.SRF.Diagnostic.Structures
 		public InvalidPacketException(IResponsePacket packet)
 			: base($"Invalid packet for request #{packet.RequestNumber}.")
 		{
-			Packet = packet;
 		}
-
-		public IResponsePacket Packet { get; }
 	}
 }

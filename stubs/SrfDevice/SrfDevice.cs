@@ -88,12 +88,6 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 		public ushort ErrorPosition { get; set; }
 
 		/// <summary>
-		/// Whether an error log read answers the four records of a chunk (the request's position is
-		/// the chunk index) instead of one record.
-		/// </summary>
-		public bool ChunkedErrorData { get; set; }
-
-		/// <summary>
 		/// SCR supply voltage in V, sent in steps of 0.1 V.
 		/// </summary>
 		public double ScrVoltage { get; set; }
@@ -324,10 +318,7 @@ namespace Gardanix.SRF.Diagnostic.Stubs
 				case Command.ErrorDataPositionRead:
 					return BigEndian(ErrorPosition, 2);
 				case Command.ErrorDataRead:
-					int position = (content[0] << 8) | content[1];
-					return ChunkedErrorData
-						? Enumerable.Range(position * 4, 4).SelectMany(slot => GetSlot(ErrorLog, slot, ErrorRecordLength)).ToArray()
-						: GetSlot(ErrorLog, position, ErrorRecordLength);
+					return GetSlot(ErrorLog, (content[0] << 8) | content[1], ErrorRecordLength);
 				case Command.ScrServiceDataRead:
 					return BigEndian((ushort)Math.Round(ScrVoltage * 10), 2)
 						.Concat(BigEndian((ushort)(short)Math.Round(ScrTemperature * 10), 2))
