@@ -1,5 +1,5 @@
-using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -76,15 +76,14 @@ namespace Gardanix.Behaviors
 
 		private static void ItemsCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
 		{
-			// The indexer throws if the sender was never mapped, so the map entry must exist
-			// before the subscription at line 51.
-			ItemsControl itemsControl = _collectionControlMap[(INotifyCollectionChanged)sender];
+			// The map entry is made before the subscription, so every sender is found.
+			_collectionControlMap.TryGetValue((INotifyCollectionChanged)sender, out ItemsControl itemsControl);
 			itemsControl.ScrollToBottom();
 		}
 
 		// Map a ControlItems.Items (which has no reference to his ItemsControl)
-		// to the ItemsControl.
-		private readonly static Dictionary<INotifyCollectionChanged, ItemsControl> _collectionControlMap =
-			new Dictionary<INotifyCollectionChanged, ItemsControl>();
+		// to the ItemsControl. Held weakly, so an unloaded control is released with its Items.
+		private readonly static ConditionalWeakTable<INotifyCollectionChanged, ItemsControl> _collectionControlMap =
+			new ConditionalWeakTable<INotifyCollectionChanged, ItemsControl>();
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -22,13 +22,14 @@ namespace Gardanix.Behaviors
 			public DateTime LastActionTimestamp { get; set; }
 		}
 
-		// Map the clickable Control to the ClickState.
-		private readonly static Dictionary<UIElement, ClickState> _elementClickStateMap =
-			new Dictionary<UIElement, ClickState>();
+		// Map the clickable Control to the ClickState. The maps hold their keys weakly, so an
+		// element of a closed window is released although IsEnabled is still true.
+		private readonly static ConditionalWeakTable<UIElement, ClickState> _elementClickStateMap =
+			new ConditionalWeakTable<UIElement, ClickState>();
 
 		// Map the substitutional clickable Control to the real UIElement.
-		private readonly static Dictionary<UIElement, UIElement> _substitutionalElementMap =
-			new Dictionary<UIElement, UIElement>();
+		private readonly static ConditionalWeakTable<UIElement, UIElement> _substitutionalElementMap =
+			new ConditionalWeakTable<UIElement, UIElement>();
 
 		public static readonly DependencyProperty CommandProperty =
 			DependencyProperty.RegisterAttached("Command", typeof(ICommand), typeof(ExecuteCommandOnClickBehavior));
@@ -115,16 +116,16 @@ namespace Gardanix.Behaviors
 			}
 			else
 			{
-				// If disabled before Loaded fires, the Loaded handler stays attached and will
-				// still hook up the behavior later.
+				// If disabled before Loaded fires, the pending Loaded handler is removed, so the
+				// behavior is not hooked up later.
+				if (element is FrameworkElement)
+					((FrameworkElement)element).Loaded -= FrameworkElement_Loaded;
 				element.PreviewMouseLeftButtonDown -= Element_PreviewMouseLeftButtonDown;
 				element.PreviewMouseLeftButtonUp -= Element_PreviewMouseLeftButtonUp;
 
 				// Remove ClickState from map.
-				if (_substitutionalElementMap.ContainsKey(element))
+				if (_substitutionalElementMap.TryGetValue(element, out UIElement substitutionalElement))
 				{
-					UIElement substitutionalElement = _substitutionalElementMap[element];
-
 					_substitutionalElementMap.Remove(element);
 					_elementClickStateMap.Remove(substitutionalElement);
 				}
@@ -181,8 +182,8 @@ namespace Gardanix.Behaviors
 			UIElement element = (UIElement)sender;
 
 			// Find the real element associated to the event.
-			if (_substitutionalElementMap.ContainsKey(element))
-				element = _substitutionalElementMap[element];
+			if (_substitutionalElementMap.TryGetValue(element, out UIElement substitute))
+				element = substitute;
 
 			// Grab the event only if the real Element is the original source
 			// to avoid triggering the event if a subelement of the element is clicked.
@@ -191,7 +192,7 @@ namespace Gardanix.Behaviors
 
 			// The press only refreshes the timestamp, resetting Count after a long pause; counting
 			// happens on release.
-			var state = _elementClickStateMap[element];
+			_elementClickStateMap.TryGetValue(element, out ClickState state);
 
 			DateTime now = DateTime.Now;
 
@@ -213,15 +214,15 @@ namespace Gardanix.Behaviors
 			UIElement element = originalSource = (UIElement)sender;
 
 			// Find the real element associated to the event.
-			if (_substitutionalElementMap.ContainsKey(element))
-				element = _substitutionalElementMap[element];
+			if (_substitutionalElementMap.TryGetValue(element, out UIElement substitute))
+				element = substitute;
 
 			// Grab the event only if the real Element is the original source
 			// to avoid triggering the event if a subelement of the element is clicked.
 			if (e.OriginalSource != element)
 				return;
 
-			var state = _elementClickStateMap[element];
+			_elementClickStateMap.TryGetValue(element, out ClickState state);
 
 			DateTime now = DateTime.Now;
 

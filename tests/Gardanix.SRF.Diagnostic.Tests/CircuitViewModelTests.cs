@@ -37,6 +37,23 @@ namespace Gardanix.SRF.Diagnostic.Tests
 		}
 
 		[Fact]
+		public async Task ChartPointsFollowSensorIdsNotPositions()
+		{
+			var device = SrfDevice.CreateDefault();
+			using (var communication = new LoopbackCommunicationService(device))
+			{
+				var model = (await new CircuitService(communication).GetCircuitsAsync(null)).Circuits.First();
+				model.Sensors.RemoveAt(0);
+				var circuit = new CircuitViewModel(model, communication, new RecordingDialogService());
+				device.Circuits[0].Sensors[2].Temperature = 41.5;
+
+				await circuit.Sensors.Last().RefreshDataAsync();
+
+				Assert.Equal(41.5, circuit.TemperatureChartValues.Single(point => point.X == 2).Y);
+			}
+		}
+
+		[Fact]
 		public async Task ResetOpeningsAfterConfirmation()
 		{
 			var device = SrfDevice.CreateDefault();

@@ -44,7 +44,16 @@ namespace Gardanix.SRF.Diagnostic.Tests
 
 		public RequestSender Sender => new RequestSender(_stream, _subject);
 
-		public bool IsConnected => true;
+		public bool IsConnected { get; private set; } = true;
+
+		/// <summary>
+		/// Changes <see cref="IsConnected"/> and tells it, as the port does when the device goes away.
+		/// </summary>
+		public void SetConnected(bool value)
+		{
+			IsConnected = value;
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsConnected)));
+		}
 
 		public async Task<byte[]> GetBytesAsync(IReadRequest request) => ((ResponsePacket)await SendAsync(() => Sender.SendRequestAsync(request))).Content;
 
@@ -96,7 +105,7 @@ namespace Gardanix.SRF.Diagnostic.Tests
 			_cancellation.Cancel();
 		}
 
-		public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+		public event PropertyChangedEventHandler PropertyChanged;
 
 		public bool CanConnect => throw new NotSupportedException();
 

@@ -116,8 +116,12 @@ namespace Gardanix.SRF.Diagnostic.Tests
 						await new SerializationService().SerializeAsync(saved, stream);
 
 					var viewModel = new LoadTextsWindowViewModel(circuits, new SerializationService(), dialogService);
-					viewModel.Filepath = path;
-					await WaitUntilAsync(() => viewModel.SavedCircuits?.Count() == 2);
+					// Another program has the file open for reading.
+					using (File.OpenRead(path))
+					{
+						viewModel.Filepath = path;
+						await WaitUntilAsync(() => viewModel.SavedCircuits.Count() == 2);
+					}
 					viewModel.OKCommand.Execute(null);
 					await dialogService.Info.Task.TimeoutAfter(TimeSpan.FromSeconds(10));
 
@@ -129,6 +133,23 @@ namespace Gardanix.SRF.Diagnostic.Tests
 				{
 					File.Delete(path);
 				}
+			}
+		}
+
+		[Fact]
+		public void Connection_ButtonFollowsStateChangedByTheService()
+		{
+			using (var communication = new LoopbackCommunicationService(new SrfDevice()))
+			{
+				var viewModel = new ConnectionViewModel(new RecordingDialogService(), communication);
+				Assert.Same(viewModel.DisconnectCommand, viewModel.ConnectDisconnectButtonCommand);
+				bool buttonChanged = false;
+				viewModel.PropertyChanged += (sender, e) => buttonChanged |= e.PropertyName == nameof(viewModel.ConnectDisconnectButtonCommand);
+
+				communication.SetConnected(false);
+
+				Assert.True(buttonChanged);
+				Assert.Same(viewModel.ConnectCommand, viewModel.ConnectDisconnectButtonCommand);
 			}
 		}
 

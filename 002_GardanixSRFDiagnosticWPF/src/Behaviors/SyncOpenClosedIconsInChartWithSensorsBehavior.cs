@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Reactive.Linq;
+using System.Runtime.CompilerServices;
 using Gardanix.Controls.WPF;
 using Gardanix.Converters;
 using Gardanix.SRF.Diagnostic.Enumerations;
@@ -25,11 +26,12 @@ namespace Gardanix.SRF.Diagnostic.WPF.Behaviors
     internal class SyncOpenClosedIconsInChartWithSensorsBehavior
     {
         /// <summary>
-        /// Maps each observed sensor collection to its Rx subscription, so the subscription can be
-        /// disposed when the chart gets another collection. Shared by all charts, so access goes
-        /// through the lock.
+        /// Maps each chart to the Rx subscription on its sensor collection, so the subscription can
+        /// be disposed when the chart gets another collection; charts sharing a collection keep
+        /// their own. The chart is held weakly, so it is released with its collection. Shared by
+        /// all charts, so access goes through the lock.
         /// </summary>
-        private static readonly Dictionary<INotifyCollectionChanged, IDisposable> _sensorCollectionSubscriptionMap = new Dictionary<INotifyCollectionChanged, IDisposable>();
+        private static readonly ConditionalWeakTable<CartesianChart, IDisposable> _sensorCollectionSubscriptionMap = new ConditionalWeakTable<CartesianChart, IDisposable>();
         private static readonly object                                            _lockObject = new object();
         public static readonly DependencyProperty SensorsProperty = DependencyProperty.RegisterAttached(
             "Sensors",
@@ -71,11 +73,13 @@ namespace Gardanix.SRF.Diagnostic.WPF.Behaviors
 
                         if(oldCollection != null)
                         {
-                            // Expects that the old collection was subscribed here; a collection
-                            // that reached this property some other way would have no entry, and
-                            // the indexer would throw.
-                            _sensorCollectionSubscriptionMap[oldCollection].Dispose();
-                            _sensorCollectionSubscriptionMap.Remove(oldCollection);
+                            // Only this chart's own subscription is disposed, whichever other chart
+                            // shows the same collection.
+                            if(_sensorCollectionSubscriptionMap.TryGetValue(chart, out var oldSubscription))
+                            {
+                                oldSubscription.Dispose();
+                                _sensorCollectionSubscriptionMap.Remove(chart);
+                            }
                         }
                     }
 
@@ -118,16 +122,15 @@ namespace Gardanix.SRF.Diagnostic.WPF.Behaviors
                                                          }
                                                         );
 
-                            // The same collection can already be subscribed here (for example from
-                            // a second chart); that subscription is disposed so the Add below does
-                            // not throw on a duplicate key.
-                            if(_sensorCollectionSubscriptionMap.ContainsKey(collection))
+                            // A subscription still kept for this chart is disposed so the Add below
+                            // does not throw on a duplicate key.
+                            if(_sensorCollectionSubscriptionMap.TryGetValue(chart, out var previousSubscription))
                             {
-                                _sensorCollectionSubscriptionMap[collection].Dispose();
-                                _sensorCollectionSubscriptionMap.Remove(collection);
+                                previousSubscription.Dispose();
+                                _sensorCollectionSubscriptionMap.Remove(chart);
                             }
 
-							_sensorCollectionSubscriptionMap.Add(collection, subscription);
+							_sensorCollectionSubscriptionMap.Add(chart, subscription);
                         }
                     }
 

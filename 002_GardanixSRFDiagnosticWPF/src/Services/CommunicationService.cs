@@ -49,6 +49,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 
 		private IEnumerable<string> _availablePorts = new string[0];
 
+		private readonly object _portsLock = new object();
+
 		#endregion
 
 		#region Properties
@@ -145,9 +147,11 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 		private IEnumerable<string> GetPorts()
 		{
 			// Hole alle verfügbaren USB-RS232-Umsetzer
-			var mos = new ManagementObjectSearcher("SELECT * FROM Win32_SerialPort");
-			foreach (ManagementObject mo in mos.Get())
-				yield return mo["DeviceID"].ToString();
+			using (var mos = new ManagementObjectSearcher("SELECT * FROM Win32_SerialPort"))
+			using (var results = mos.Get())
+				foreach (ManagementObject mo in results)
+					using (mo)
+						yield return mo["DeviceID"].ToString();
 		}
 
 		/// <summary>
@@ -156,10 +160,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 		public void UpdatePorts()
 		{
 			// The port watchers raise their events on their own threads, so the comparison and
-			// replacement of the list are serialized here. The lock object itself is the array
-			// being replaced, so calls that started before and after a replacement can lock
-			// different objects.
-			lock (AvailablePorts)
+			// replacement of the list are serialized here on one lock object that is never replaced.
+			lock (_portsLock)
 			{
 				var ports = GetPorts().ToArray();
 				if (!AvailablePorts.SequenceEqual(ports))
@@ -301,9 +303,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 			progress?.Report(0);
 
 			int position = await GetByteAsync(new TeachDataPositionReadRequest()).ConfigureAwait(false);
-			// A position above the maximum is treated as 0. A value equal to MaximumTeachDataCount
-			// passes unchanged and is cast to a byte as the first request position.
-			if (position > Bounds.MaximumTeachDataCount)
+			// A position outside the slots 0 to MaximumTeachDataCount - 1 is treated as 0.
+			if (position >= Bounds.MaximumTeachDataCount)
 				position = 0;
 
 			int teachDataToReadCount = lastPosition.HasValue
@@ -435,11 +436,10 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 						currentPosition++;
 					}
 
-					// Single throws if no parsed record carries the device position, or if more
-					// than one does. The outer catch then returns whatever is in errorData, which
-					// is still empty at this point, together with that exception.
-					var dataToSort = unsortedErrorData.Single(e => e.Position == position);
-					var index = unsortedErrorData.IndexOf(dataToSort);
+					// The records are in slot order, so the newest is the last one at or before the
+					// device position; that slot itself may be empty or unparsable. Without one, index
+					// is -1 and the list is simply taken from its end.
+					var index = unsortedErrorData.FindLastIndex(e => e.Position <= position);
 
 					// The list is rebuilt newest first: from the record at the position back to
 					// index 0, then from the end of the list down to just after the position. This
@@ -646,6 +646,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 					_serialPortRemovalWatcher.Stop();
 					_serialPortInsertionWatcher.Dispose();
 					_serialPortRemovalWatcher.Dispose();
+					SerialPort.Dispose();
 				}
 
 				_disposed = true;

@@ -163,20 +163,21 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                                    {
                                        if (response.IsValid())
                                        {
-                                           // SetResult throws on a task that is already completed,
-                                           // so a reply arriving after a send error is dropped.
+                                           // A reply arriving after a send error is dropped. The
+                                           // timeout check may complete the task at the same moment,
+                                           // so only a still pending task is completed.
                                            if (!completionSource.Task.IsFaulted && !completionSource.Task.IsCanceled)
                                            {
-                                               completionSource.SetResult(response);
+                                               completionSource.TrySetResult(response);
                                                subscription.Dispose();
                                            }
                                        }
                                        else
                                        {
-                                           completionSource.SetException(new InvalidPacketException(response));
+                                           completionSource.TrySetException(new InvalidPacketException(response));
                                            subscription.Dispose();
                                        }
-                                   }, completionSource.SetException, completionSource.SetCanceled);
+                                   }, ex => completionSource.TrySetException(ex), () => completionSource.TrySetCanceled());
 
                     var packet = request.GetPacket();
                     // Every attempt gets a fresh number, so a late reply to an earlier attempt
@@ -190,7 +191,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                 }
                 catch (System.Exception ex)
                 {
-                    completionSource.SetException(ex);
+                    completionSource.TrySetException(ex);
+                    subscription?.Dispose();
                 }
 
                 // Wartezeit einlegen
@@ -203,7 +205,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                     // completes as soon as a reply arrives. Only a request still pending at that
                     // point stops listening and gets TimeoutException.
                     subscription?.Dispose();
-                    completionSource.SetException(new System.TimeoutException());
+                    completionSource.TrySetException(new System.TimeoutException());
                 }
             });
 
@@ -224,8 +226,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
             var exceptionList = new System.Collections.Generic.List<System.Exception>();
 
             // Any acknowledgment other than Success, such as Busy or ErrorReply, simply uses up an
-            // attempt. If all ten attempts end that way without an exception, the method returns
-            // normally.
+            // attempt.
             while (success != RequestSuccess.Success && attempt++ < MAX_SEND_ATTEMPTS)
             {
                 await _semaphore.WaitAsync().ConfigureAwait(false);
@@ -247,9 +248,14 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                 }
             }
 
-            // A failure in an earlier attempt is thrown even if a later attempt succeeded.
-            if (exceptionList.Count > 0)
-                throw new System.AggregateException(exceptionList);
+            // Failures are thrown only when no attempt succeeded. Without a recorded failure, for
+            // example after ten Busy replies, a TimeoutException is thrown, as for a read.
+            if (success != RequestSuccess.Success)
+            {
+                if (exceptionList.Count > 0)
+                    throw new System.AggregateException(exceptionList);
+                throw new System.TimeoutException();
+            }
             this.Log(LogLevel.Debug, $@"Fertig! (Success = {success}; Versuch {attempt}/{MAX_SEND_ATTEMPTS})");
         }
 
@@ -278,15 +284,15 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                                               {
                                                   this.Log(LogLevel.Debug, $@"Transaktion #{response.RequestNumber} wurde bestätigt.");
                                                   if (!completionSource.Task.IsFaulted && !completionSource.Task.IsCanceled)
-                                                      completionSource.SetResult(response.State);
+                                                      completionSource.TrySetResult(response.State);
                                                   subscription.Dispose();
                                               }
                                               else
                                               {
-                                                  completionSource.SetException(new InvalidPacketException(response));
+                                                  completionSource.TrySetException(new InvalidPacketException(response));
                                                   subscription.Dispose();
                                               }
-                                          }, completionSource.SetException, completionSource.SetCanceled);
+                                          }, ex => completionSource.TrySetException(ex), () => completionSource.TrySetCanceled());
 
                     var packet = request.GetPacket();
                     packet.RequestNumber = transactionID;
@@ -297,7 +303,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                 }
                 catch (System.Exception ex)
                 {
-                    completionSource.SetException(ex);
+                    completionSource.TrySetException(ex);
+                    subscription?.Dispose();
                 }
 
                 // Wartezeit einlegen
@@ -307,7 +314,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                 if (!completionSource.Task.IsCompleted)
                 {
                     subscription?.Dispose();
-                    completionSource.SetException(new System.TimeoutException());
+                    completionSource.TrySetException(new System.TimeoutException());
                 }
             });
 

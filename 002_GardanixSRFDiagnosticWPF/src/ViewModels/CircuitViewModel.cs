@@ -173,11 +173,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         /// </param>
         private void SensorViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // The chart points are looked up by position using the sensor ID further down. This
-            // only lands on the right point while each sensor's point sits at the index equal to
-            // its ID. Adding sensors in ascending ID order starting at 0 keeps that true: IDs 0,
-            // 1, 2 go to positions 0, 1, 2. After a Remove the later points shift down one place,
-            // so sensor 2 would then be at index 1. A missing Data value is charted as 0.
+            // The chart points are looked up by their X value, the sensor ID, as the Remove branch
+            // does, so they stay right after a Remove or when sensors arrive out of ID order. A
+            // missing Data value is charted as 0.
             var senorViewModel = (SensorViewModel)sender;
             // Wenn sich der Beschäftigt-Status eines Sensors geändert hat.
             if (e.PropertyName == nameof(SensorViewModel.IsBusy))
@@ -200,9 +198,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
             if (e.PropertyName == nameof(SensorViewModel.Data))
             {
                 // Den Spannungswert aktualisieren
-                SupplyVoltageChartValues[(int)senorViewModel.ID].Y = senorViewModel.Data?.SupplyVoltage ?? 0;
+                SupplyVoltageChartValues.Single(point => point.X == senorViewModel.ID).Y = senorViewModel.Data?.SupplyVoltage ?? 0;
                 // Den Temperaturwert aktualisieren.
-                TemperatureChartValues[(int)senorViewModel.ID].Y = senorViewModel.Data?.Temperature ?? 0;
+                TemperatureChartValues.Single(point => point.X == senorViewModel.ID).Y = senorViewModel.Data?.Temperature ?? 0;
             }
         }
 
@@ -237,8 +235,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
             {
                 // Neue Sensoren hinzugefügt.
                 case NotifyCollectionChangedAction.Add:
-                    // Each new sensor gets its chart points at X = sensor.ID. The point's index is
-                    // then only equal to the ID when sensors arrive in ID order.
+                    // Each new sensor gets its chart points at X = sensor.ID.
                     foreach (Sensor sensor in e.NewItems)
                     {
                         // Neuen ViewModel-Sensor erzeugen.

@@ -58,6 +58,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 					this.Log(LogLevel.Debug, "Der Verbindungszustand hat sich geändert: " + (this.IsConnected ? String.Empty : "nicht ") + "verbunden");
 					this.OnPropertyChanged(nameof(this.IsConnected));
 					this.OnPropertyChanged(nameof(this.ConnectionStateText));
+					// The button follows the state also when it changed without this view model, for
+					// example when the port went away.
+					this.OnPropertyChanged(nameof(this.ConnectDisconnectButtonCommand));
 					// Makes WPF re-evaluate CanExecute, so Connect, Disconnect and RefreshPorts
 					// follow the new state.
 					CommandManager.InvalidateRequerySuggested();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Gardanix.SRF.Diagnostic.WPF.ViewModels.Interfaces;
 using Gardanix.Utilities;
 using Unclassified.TxLib;
 
@@ -8,7 +9,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 	/// <summary>
 	/// Viewmodel for the license info window.
 	/// </summary>
-	internal class LicenseInfoWindowViewModel : BaseViewModel
+	internal class LicenseInfoWindowViewModel : BaseViewModel, IWantToBeNotifiedWhenMyViewHasBeenClosed
 	{
 		public LicenseInfoWindowViewModel()
 		{
@@ -26,8 +27,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 			Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.LicenseInfoWindowViewModel.Title");
 
 			// Re-translates the title on every dictionary change, so an open window follows a
-			// language switch.
-			Tx.DictionaryChanged += ( sender, e ) =>
+			// language switch; the handler is removed when the window has been closed.
+			Tx.DictionaryChanged += _dictionaryChanged = ( sender, e ) =>
 			{
 				Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.LicenseInfoWindowViewModel.Title");
 			};
@@ -35,5 +36,12 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
 		readonly Lazy<string> _licenseInfoText;
 		public string Text => _licenseInfoText.Value;
+
+		readonly EventHandler _dictionaryChanged;
+
+		void IWantToBeNotifiedWhenMyViewHasBeenClosed.ViewClosed()
+		{
+			Tx.DictionaryChanged -= _dictionaryChanged;
+		}
 	}
 }

@@ -15,7 +15,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 	/// <summary>
 	/// Viewmodel for <see cref="UI.Windows.LoadTextsWindow"/>.
 	/// </summary>
-	internal class LoadTextsWindowViewModel : BaseViewModel, ICanCloseViews
+	internal class LoadTextsWindowViewModel : BaseViewModel, ICanCloseViews, IWantToBeNotifiedWhenMyViewHasBeenClosed
 	{
 		public LoadTextsWindowViewModel(IEnumerable<CircuitViewModel> circuits, SerializationService serializationService, IDialogService dialogService)
 		{
@@ -26,7 +26,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
 			Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.LoadTextsWindowViewModel.Title");
 
-			Tx.DictionaryChanged += ( sender, e ) =>
+			Tx.DictionaryChanged += _dictionaryChanged = ( sender, e ) =>
 			{
 				Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.LoadTextsWindowViewModel.Title");
 			};
@@ -41,7 +41,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 					{
 						try
 						{
-							using( var fs = new FileStream(Filepath, FileMode.Open) )
+							using( var fs = new FileStream(Filepath, FileMode.Open, FileAccess.Read) )
 							{
 								var savedState = await SerializationService.DeserializeAsync(fs);
 
@@ -237,7 +237,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 			}
 		}
 
-		IEnumerable<SelectableSavedCircuit> _savedCircuits;
+		IEnumerable<SelectableSavedCircuit> _savedCircuits = new SelectableSavedCircuit[0];
 		public IEnumerable<SelectableSavedCircuit> SavedCircuits
 		{
 			get => _savedCircuits;
@@ -271,6 +271,13 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 		protected void OnCloseRequested()
 		{
 			CloseRequested?.Invoke( this, EventArgs.Empty );
+		}
+
+		readonly EventHandler _dictionaryChanged;
+
+		void IWantToBeNotifiedWhenMyViewHasBeenClosed.ViewClosed()
+		{
+			Tx.DictionaryChanged -= _dictionaryChanged;
 		}
 
 

@@ -44,8 +44,11 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
       IObservable<long> tickInterval = Observable.Interval(TimeSpan.FromSeconds(1));
       _timestampTickIntervalTimerSubscription = tickInterval.Subscribe((long ticks) =>
         {
-          if (Timestamp.HasValue)
-            Timestamp = Timestamp.Value.AddSeconds(1);
+          // The minute read sets the time on another thread. The step holds the lock that the
+          // setter takes, so it cannot overwrite a fresh value with one read before it.
+          lock (_timestampLock)
+            if (Timestamp.HasValue)
+              Timestamp = Timestamp.Value.AddSeconds(1);
           LocalTimestamp = DateTime.Now;
         });
 
@@ -270,8 +273,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
     private bool _isDisposed = false;
 
     /// <summary>
-    /// Disposing stops the refresh service and both interval subscriptions, so no timer callbacks
-    /// update properties afterwards.
+    /// Disposing stops the refresh service, the service data tab and both interval subscriptions,
+    /// so no timer callbacks update properties afterwards.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
@@ -280,6 +283,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         if (disposing)
         {
           DataRefreshService?.Dispose();
+          ScrServiceDataWindowViewModel?.Dispose();
           _timestampRefreshIntervalSubscription?.Dispose();
           _timestampTickIntervalTimerSubscription?.Dispose();
         }
@@ -459,7 +463,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
           return;
         }
 
-        _timestamp = value;
+        lock (_timestampLock)
+          _timestamp = value;
         // TimestampDisplayString and ShowTimeSetButton are derived from this value and must be
         // raised with it.
         OnPropertyChanged("TimestampDisplayString");
@@ -498,10 +503,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         if (!Timestamp.HasValue)
           return false;
 
-        // The comparison is exact, including fractions of a second. LocalTimestamp carries
-        // sub-second parts from DateTime.Now, while the device time advances in whole seconds, so
-        // the button shows whenever any difference exists.
-        return Timestamp.Value != LocalTimestamp;
+        // LocalTimestamp carries sub-second parts from DateTime.Now, while the device time
+        // advances in whole seconds, so the button shows only for a difference of a second or more.
+        return Math.Abs((Timestamp.Value - LocalTimestamp).TotalSeconds) >= 1;
       }
     }
 
@@ -606,6 +610,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
     private TimeSpan _invalidDataTime;
 
     private DateTime? _timestamp;
+
+    private readonly object _timestampLock = new object();
 
     private DateTime _localTimestamp = DateTime.Now;
 

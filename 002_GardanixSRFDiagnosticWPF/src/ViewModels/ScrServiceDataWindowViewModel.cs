@@ -41,6 +41,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
       private uint _externalFeedbackCircuitSwitchCycleCount;
 
+      private readonly EventHandler _dictionaryChanged;
+
       #endregion
 
       #region Public properties
@@ -82,8 +84,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
          Title = T("SRF.Diagnostic.WPF:ViewModels.ScrServiceDataWindowViewModel.Title");
          // The title is re-read when the language dictionary changes, and Name is raised too
-         // because it returns Title for the tab header.
-         DictionaryChanged += (sender, e) =>
+         // because it returns Title for the tab header. Dispose removes the handler again.
+         DictionaryChanged += _dictionaryChanged = (sender, e) =>
          {
             Title = T("SRF.Diagnostic.WPF:ViewModels.ScrServiceDataWindowViewModel.Title");
             OnPropertyChanged(nameof(Name));
@@ -211,13 +213,14 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
       #region Implementation of IDisposable
 
       /// <summary>
-      /// Unsubscribing stops the longer-lived refresh service from keeping this view model alive
-      /// and from updating it after the window closes.
+      /// Unsubscribing stops the longer-lived refresh service and the static Tx dictionary from
+      /// keeping this view model alive and from updating it after the window closes.
       /// </summary>
       public void Dispose()
       {
          DataRefreshService.ScrServiceDataReceived -= DataRefreshService_ScrServiceDataReceived;
          DataRefreshService.ScrCountsReceived -= DataRefreshService_ScrCountsReceived;
+         DictionaryChanged -= _dictionaryChanged;
       }
 
       #endregion

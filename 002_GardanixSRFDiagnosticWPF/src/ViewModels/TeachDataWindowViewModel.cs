@@ -23,8 +23,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
       this.Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.TeachDataWindowViewModel.Title");
       // Recomputes the title whenever the TxLib dictionary changes, so a language switch updates
-      // it.
-      Tx.DictionaryChanged += (sender, e) => 
+      // it. The handler is removed when the view has been closed.
+      Tx.DictionaryChanged += _dictionaryChanged = (sender, e) =>
       {
         this.Title = Tx.T("SRF.Diagnostic.WPF:ViewModels.TeachDataWindowViewModel.Title");
       };
@@ -83,6 +83,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
     void IWantToBeNotifiedWhenMyViewHasBeenClosed.ViewClosed()
     {
+      Tx.DictionaryChanged -= _dictionaryChanged;
       this.OnClosed();
     }
 
@@ -165,5 +166,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
     }
 
     private int? _lastTeachDataReadPosition;
+
+    private readonly EventHandler _dictionaryChanged;
   }
 }
