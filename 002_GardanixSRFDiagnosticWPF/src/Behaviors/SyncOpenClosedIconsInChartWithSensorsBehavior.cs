@@ -122,14 +122,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Behaviors
                                                          }
                                                         );
 
-                            // A subscription still kept for this chart is disposed so the Add below
-                            // does not throw on a duplicate key.
-                            if(_sensorCollectionSubscriptionMap.TryGetValue(chart, out var previousSubscription))
-                            {
-                                previousSubscription.Dispose();
-                                _sensorCollectionSubscriptionMap.Remove(chart);
-                            }
-
+                            // The chart's entry of its old collection was removed above, so the
+                            // Add cannot meet a duplicate key.
 							_sensorCollectionSubscriptionMap.Add(chart, subscription);
                         }
                     }
