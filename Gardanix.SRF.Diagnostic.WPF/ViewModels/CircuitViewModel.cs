@@ -69,13 +69,13 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
                 // Same setup as the Add branch of ModelObject_Sensors_CollectionChanged. A
                 // sensor's view model, its PropertyChanged subscription and its two chart points
                 // are always created together, and that handler removes them together.
-                var senorViewModel = new SensorViewModel(sensor, communicationService);
-                senorViewModel.PropertyChanged += SensorViewModel_PropertyChanged;
-                _sensors.Add(senorViewModel);
+                var sensorViewModel = new SensorViewModel(sensor, communicationService);
+                sensorViewModel.PropertyChanged += SensorViewModel_PropertyChanged;
+                _sensors.Add(sensorViewModel);
                 // Data is read without a null check here. The Data handler above, however, treats
                 // a null Data as 0.
-                SupplyVoltageChartValues.Add(new ObservablePoint(sensor.ID, senorViewModel.Data.SupplyVoltage));
-                TemperatureChartValues.Add(new ObservablePoint(sensor.ID, senorViewModel.Data.Temperature));
+                SupplyVoltageChartValues.Add(new ObservablePoint(sensor.ID, sensorViewModel.Data.SupplyVoltage));
+                TemperatureChartValues.Add(new ObservablePoint(sensor.ID, sensorViewModel.Data.Temperature));
             }
             // Behandle Änderungen der Sensorenliste des Modellobjektes.
             ModelObject.Sensors.CollectionChanged += ModelObject_Sensors_CollectionChanged;
@@ -176,7 +176,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
             // The chart points are looked up by their X value, the sensor ID, as the Remove branch
             // does, so they stay right after a Remove or when sensors arrive out of ID order. A
             // missing Data value is charted as 0.
-            var senorViewModel = (SensorViewModel)sender;
+            var sensorViewModel = (SensorViewModel)sender;
             // Wenn sich der Beschäftigt-Status eines Sensors geändert hat.
             if (e.PropertyName == nameof(SensorViewModel.IsBusy))
             {
@@ -198,9 +198,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
             if (e.PropertyName == nameof(SensorViewModel.Data))
             {
                 // Den Spannungswert aktualisieren
-                SupplyVoltageChartValues.Single(point => point.X == senorViewModel.ID).Y = senorViewModel.Data?.SupplyVoltage ?? 0;
+                SupplyVoltageChartValues.Single(point => point.X == sensorViewModel.ID).Y = sensorViewModel.Data?.SupplyVoltage ?? 0;
                 // Den Temperaturwert aktualisieren.
-                TemperatureChartValues.Single(point => point.X == senorViewModel.ID).Y = senorViewModel.Data?.Temperature ?? 0;
+                TemperatureChartValues.Single(point => point.X == sensorViewModel.ID).Y = sensorViewModel.Data?.Temperature ?? 0;
             }
         }
 

@@ -78,9 +78,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
          _data.CollectionChanged += Data_CollectionChanged;
          DataPoints = new ReadOnlyLimitedCollection(_data);
 
-         ResetExternalFeedbackCicuitSwitchCycleCountCommand = new RelayCommand(
-            ResetExternalFeedbackCicuitSwitchCycleCount,
-            CanResetExternalFeedbackCicuitSwitchCycleCount);
+         ResetExternalFeedbackCircuitSwitchCycleCountCommand = new RelayCommand(
+            ResetExternalFeedbackCircuitSwitchCycleCount,
+            CanResetExternalFeedbackCircuitSwitchCycleCount);
 
          Title = T("SRF.Diagnostic.WPF:ViewModels.ScrServiceDataWindowViewModel.Title");
          // The title is re-read when the language dictionary changes, and Name is raised too
@@ -114,9 +114,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
             SafetyRelaySwitchCycleCount = countsResult.SafetyRelaySwitchCycleCount;
             ExternalFeedbackCircuitSwitchCycleCount = countsResult.ExternalFeedbackCircuitSwitchCycleCount;
          }
-         catch (Exception xc)
+         catch (Exception ex)
          {
-            this.Log(xc, LogLevel.Error, nameof(LoadScrServiceDataAsync));
+            this.Log(ex, LogLevel.Error, nameof(LoadScrServiceDataAsync));
             await DialogService.ShowErrorAsync(T("SRF.Diagnostic.WPF:ViewModels.ScrServiceDataWindowViewModel.Error Messages.Loading data failed.Text"));
          }
          finally
@@ -129,7 +129,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
       /// Async void because it is the RelayCommand body; every exception must be caught here, since
       /// nothing awaits this method.
       /// </summary>
-      private async void ResetExternalFeedbackCicuitSwitchCycleCount(object parameter)
+      private async void ResetExternalFeedbackCircuitSwitchCycleCount(object parameter)
       {
          // IsBusy is set before the dialog opens so the command reports it cannot execute while
          // the question is showing.
@@ -151,9 +151,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
             // including Cancel, leaves the device untouched.
             if (result == 0)
             {
-               await ScrServiceDataService.ResetExternalFeedbackCicuitSwitchCycleCountAsync();
+               await ScrServiceDataService.ResetExternalFeedbackCircuitSwitchCycleCountAsync();
                // Setting the counter to 0 here disables the reset command through
-               // CanResetExternalFeedbackCicuitSwitchCycleCount, even before fresh counts arrive.
+               // CanResetExternalFeedbackCircuitSwitchCycleCount, even before fresh counts arrive.
                ExternalFeedbackCircuitSwitchCycleCount = 0;
                // LoadScrServiceDataAsync returns at once while busy, so IsBusy is released first;
                // the reload then reads the service data and the counts back from the device.
@@ -161,9 +161,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
                await LoadScrServiceDataAsync();
             }
          }
-         catch (Exception xc)
+         catch (Exception ex)
          {
-            this.Log(xc, LogLevel.Error, nameof(ResetExternalFeedbackCicuitSwitchCycleCount));
+            this.Log(ex, LogLevel.Error, nameof(ResetExternalFeedbackCircuitSwitchCycleCount));
             await DialogService.ShowErrorAsync(T("SRF.Diagnostic.WPF:ViewModels.ScrServiceDataWindowViewModel.Error Messages.Counter reset error.Text"));
          }
          finally
@@ -175,7 +175,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
       /// <summary>
       /// The command is offered only when idle and when there is a nonzero count to reset.
       /// </summary>
-      private bool CanResetExternalFeedbackCicuitSwitchCycleCount(object parameter) =>
+      private bool CanResetExternalFeedbackCircuitSwitchCycleCount(object parameter) =>
          !IsBusy &&
          ExternalFeedbackCircuitSwitchCycleCount != 0;
 
@@ -275,7 +275,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
          }
       }
 
-      public RelayCommand ResetExternalFeedbackCicuitSwitchCycleCountCommand { get; }
+      public RelayCommand ResetExternalFeedbackCircuitSwitchCycleCountCommand { get; }
       #endregion
 
       #region Protected properties

@@ -114,13 +114,13 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         this.ProgressViewModel.IsVisible = true;
 
         // The service reports 0 to 1 and the progress bar expects percent: 0.42 becomes 42.
-        var progress = new System.Progress<double>(value => this.ProgressViewModel.Progress = value * 100);
+        var progress = new Progress<double>(value => this.ProgressViewModel.Progress = value * 100);
 
-        var version = await CommunicationService.GetTeachDataAsync(_lastTeachDataReadPosition, progress);
+        var result = await CommunicationService.GetTeachDataAsync(_lastTeachDataReadPosition, progress);
         // Sorted oldest first and each entry inserted at the top, so the newest entry ends up
         // first and the new batch sits above older ones. For entries at t1 < t2 the list becomes
         // t2, t1, then the earlier entries.
-        foreach (var teach in version.TeachData.Select(t => new TeachDataViewModel(t)).OrderBy(t => t.Timestamp).ToArray())
+        foreach (var teach in result.TeachData.Select(t => new TeachDataViewModel(t)).OrderBy(t => t.Timestamp).ToArray())
         {
           this.TeachData.Insert(0, teach);
         }
@@ -132,7 +132,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
           this.TeachData[index].Index = index;
         }
 
-        _lastTeachDataReadPosition = version.Position;
+        _lastTeachDataReadPosition = result.Position;
       }
       catch (Exception ex)
       {

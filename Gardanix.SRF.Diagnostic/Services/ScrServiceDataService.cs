@@ -34,7 +34,7 @@ namespace Gardanix.SRF.Diagnostic.Services
 			}
 		}
 
-		public Task ResetExternalFeedbackCicuitSwitchCycleCountAsync() =>
+		public Task ResetExternalFeedbackCircuitSwitchCycleCountAsync() =>
 			_communicationService.SendRequestAsync(new ScrExternalFeedbackCounterResetRequest());
 	}
 }

@@ -103,7 +103,7 @@ namespace Gardanix.SRF.Diagnostic.Tests
 				device.ScrCounts = new ScrCountsResult(device.ScrCounts.SafetyRelaySwitchCycleCount + 1, 412);
 				dialogService.Answer = 0;
 
-				scrTab.ResetExternalFeedbackCicuitSwitchCycleCountCommand.Execute(null);
+				scrTab.ResetExternalFeedbackCircuitSwitchCycleCountCommand.Execute(null);
 				await ViewModelTests.WaitUntilAsync(() => scrTab.SafetyRelaySwitchCycleCount == device.ScrCounts.SafetyRelaySwitchCycleCount);
 
 				Assert.Equal(0u, device.ScrCounts.ExternalFeedbackCircuitSwitchCycleCount);
