@@ -207,11 +207,10 @@ namespace Gardanix.Behaviors
 
 		private static void Element_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			UIElement originalSource = null;
-
 			// originalSource keeps the element that carries the attached properties, because
 			// element may be replaced by its substitute.
-			UIElement element = originalSource = (UIElement)sender;
+			UIElement originalSource = (UIElement)sender;
+			UIElement element = originalSource;
 
 			// Find the real element associated to the event.
 			if (_substitutionalElementMap.TryGetValue(element, out UIElement substitute))

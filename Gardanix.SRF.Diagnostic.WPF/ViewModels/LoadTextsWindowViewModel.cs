@@ -150,29 +150,26 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 				// Loop over all selected circuits from the savedState file.
 				foreach( var circuit in SelectedCircuits.ToArray() )
 				{
-					var safeCircuitCopy = circuit;
-
 					// Find matching circuit in the viewmodels circuits.
-					var foundCircuit = Circuits.FirstOrDefault( c => c.ID == safeCircuitCopy.ID );
+					var foundCircuit = Circuits.FirstOrDefault( c => c.ID == circuit.ID );
 					if( foundCircuit != null )
 					{
-						foundCircuit.Name = safeCircuitCopy.Name;
-						foundCircuit.Info = safeCircuitCopy.Info;
-						foundCircuit.MachineName = safeCircuitCopy.MachineName;
-						foundCircuit.MachinePosition = safeCircuitCopy.MachinePosition;
+						foundCircuit.Name = circuit.Name;
+						foundCircuit.Info = circuit.Info;
+						foundCircuit.MachineName = circuit.MachineName;
+						foundCircuit.MachinePosition = circuit.MachinePosition;
 						await foundCircuit.ModelObject.CommitAsync(progress);
 
 						currentProgress += progressPerStep;
 
 						// Find matching sensors in the viewmodels circuits sensors.
-						foreach( var sensor in safeCircuitCopy.Sensors )
+						foreach( var sensor in circuit.Sensors )
 						{
-							var safeSensorCopy = sensor;
-							var foundSensor = foundCircuit.Sensors.FirstOrDefault( s => s.ID == safeSensorCopy.ID );
+							var foundSensor = foundCircuit.Sensors.FirstOrDefault( s => s.ID == sensor.ID );
 							if( foundSensor != null )
 							{
-								foundSensor.Name = safeSensorCopy.Name;
-								foundSensor.Position = safeSensorCopy.Position;
+								foundSensor.Name = sensor.Name;
+								foundSensor.Position = sensor.Position;
 								await foundSensor.ModelObject.CommitAsync(progress);
 
 								currentProgress += progressPerStep;

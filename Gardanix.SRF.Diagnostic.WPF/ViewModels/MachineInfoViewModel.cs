@@ -60,8 +60,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         {
           try
           {
-            DateTime newTimestamp = await CommunicationService.GetTimestampAsync();
-            Timestamp = newTimestamp;
+            Timestamp = await CommunicationService.GetTimestampAsync();
           }
           catch (Exception)
           {
@@ -253,8 +252,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
       try
       {
-        DateTime timestamp = await CommunicationService.GetTimestampAsync();
-        Timestamp = timestamp;
+        Timestamp = await CommunicationService.GetTimestampAsync();
       }
       catch (Exception ex)
       {
@@ -494,7 +492,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
     /// Shows "---" while no device time is known. It is re-read on every language change through
     /// Tx.DictionaryChanged.
     /// </summary>
-    public string TimestampDisplayString => Tx.T("SRF.Diagnostic.WPF:ViewModels.MachineInfoViewModel.TimestampDisplayString", "deviceTime", (String.Empty + (Timestamp == null ? "---" : Timestamp.Value.ToString())), "localTime", $"{LocalTimestamp}");
+    public string TimestampDisplayString => Tx.T("SRF.Diagnostic.WPF:ViewModels.MachineInfoViewModel.TimestampDisplayString", "deviceTime", Timestamp == null ? "---" : Timestamp.Value.ToString(), "localTime", $"{LocalTimestamp}");
 
     public bool ShowTimeSetButton
     {
@@ -617,6 +615,6 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
     private bool _isTimeDisplayFlipped;
 
-    private Gardanix.SRF.Diagnostic.Services.DataRefreshService _dataRefreshService;
+    private DataRefreshService _dataRefreshService;
   }
 }
