@@ -12,19 +12,19 @@ namespace Gardanix.Behaviors
 	/// </summary>
 	public static class AutoScrollBehavior
 	{
-		public static void SetIsEnabled(System.Windows.Controls.Control control, bool value)
+		public static void SetIsEnabled(Control control, bool value)
 		{
 			control.SetValue(IsEnabledProperty, value);
 		}
 
-		public static bool GetIsEnabled(System.Windows.Controls.Control control)
+		public static bool GetIsEnabled(Control control)
 		{
 			return (bool)control.GetValue(IsEnabledProperty);
 		}
 
 		// Using a DependencyProperty as the backing store for IsEnabled.  This enables animation, styling, binding, etc...
 		public static readonly DependencyProperty IsEnabledProperty =
-			DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(Gardanix.Behaviors.AutoScrollBehavior), new PropertyMetadata(false, IsEnabled_Changed));
+			DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(AutoScrollBehavior), new PropertyMetadata(false, IsEnabled_Changed));
 
 		/// <summary>
 		/// Only true subscribes and only false unsubscribes, so setting true twice on a TextBox

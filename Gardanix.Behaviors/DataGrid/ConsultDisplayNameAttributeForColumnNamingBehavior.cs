@@ -25,7 +25,7 @@ namespace Gardanix.Behaviors.DataGrid
 
 		public static bool GetIsEnabled(System.Windows.Controls.DataGrid grid)
 		{
-			return (bool)(grid.GetValue(IsEnabledProperty));
+			return (bool)grid.GetValue(IsEnabledProperty);
 		}
 
 		/// <summary>
@@ -40,10 +40,10 @@ namespace Gardanix.Behaviors.DataGrid
 			{
 				if ((bool)e.NewValue)
 				{
-					dataGrid.AutoGeneratingColumn += Utilities.DataGridColumnAutoNamer.DataGridAutoGeneratingColumnEventHandler;
+					dataGrid.AutoGeneratingColumn += DataGridColumnAutoNamer.DataGridAutoGeneratingColumnEventHandler;
 				}
 				else
-					dataGrid.AutoGeneratingColumn -= Utilities.DataGridColumnAutoNamer.DataGridAutoGeneratingColumnEventHandler;
+					dataGrid.AutoGeneratingColumn -= DataGridColumnAutoNamer.DataGridAutoGeneratingColumnEventHandler;
 			}
 		}
     }

@@ -230,7 +230,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Behaviors
                                                                                               Y                   = 1,
                                                                                               AxisY               = 2,
                                                                                               HorizontalAlignment = sensor == sensorCollection.First() ? sensorCollection.Count() == 1 ? HorizontalAlignment.Center : HorizontalAlignment.Right : sensor == sensorCollection.Last() ? HorizontalAlignment.Left : HorizontalAlignment.Center,
-                                                                                              VerticalAlignment   = System.Windows.VerticalAlignment.Bottom,
+                                                                                              VerticalAlignment   = VerticalAlignment.Bottom,
                                                                                               UIElement           = visual,
                                                                                           };
 

@@ -6,7 +6,6 @@ using Gardanix.SRF.Diagnostic.Requests;
 using Gardanix.SRF.Diagnostic.Structures;
 using Gardanix.SRF.Diagnostic.WPF.Models;
 using Unclassified.TxLib;
-using Enumerable = System.Linq.Enumerable;
 
 namespace Gardanix.SRF.Diagnostic.WPF.Services
 {
@@ -33,11 +32,14 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
         /// en-US is added to the cultures Tx reports. The list is sorted by culture name, so
         /// "de-DE" comes before "en-US".
         /// </summary>
-        public IEnumerable<Language> GetLanguages() => Enumerable.ToArray(Enumerable.OrderBy(Enumerable.Concat(Enumerable.Select(Tx.AvailableCultures, culture => new Language {Culture = culture}), new[]
-        {
-            new Language {Culture = CultureInfo.GetCultureInfoByIetfLanguageTag("en-US")}
-        }),
-            l => l.Culture.Name));
+        public IEnumerable<Language> GetLanguages() => Tx.AvailableCultures
+            .Select(culture => new Language {Culture = culture})
+            .Concat(new[]
+            {
+                new Language {Culture = CultureInfo.GetCultureInfoByIetfLanguageTag("en-US")}
+            })
+            .OrderBy(l => l.Culture.Name)
+            .ToArray();
 
         #endregion
 

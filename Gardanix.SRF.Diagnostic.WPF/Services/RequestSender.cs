@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
@@ -55,7 +56,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                 throw new ArgumentNullException(nameof(request));
 
             var attempt = 0;
-            var exceptionList = new System.Collections.Generic.List<System.Exception>();
+            var exceptionList = new List<Exception>();
 
             // The post-increment allows exactly MAX_SEND_ATTEMPTS passes, and attempt reads 1 to
             // 10 in the log.
@@ -79,18 +80,18 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                             {
                                 case RequestSuccess.Unknown:
                                 case RequestSuccess.Success:
-                                    throw new System.Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.UnexpectedResponse"));
+                                    throw new Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.UnexpectedResponse"));
                                 case RequestSuccess.ErrorReply:
-                                    throw new System.Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.ErrorReply"));
+                                    throw new Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.ErrorReply"));
                                 case RequestSuccess.CrcError:
-                                    throw new System.Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.CrcError"));
+                                    throw new Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.CrcError"));
                                 case RequestSuccess.UnknownCommand:
                                     throw new UnknownCommandException(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.UnknownCommand"));
                                 case RequestSuccess.Busy:
                                     this.Log(LogLevel.Debug, "BUSY!");
                                     continue;
                                 default:
-                                    throw new System.Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.UnexpectedResponse"));
+                                    throw new Exception(Tx.T("SRF.Diagnostic.WPF:Services.RequestSender.ExceptionMessages.UnexpectedResponse"));
                             }
                         case ResponsePacket responsePacket:
                             this.Log(LogLevel.Debug, $@"Gebe {nameof(ResponsePacket)} zurück. (Versuch {attempt}/{MAX_SEND_ATTEMPTS})");
@@ -107,7 +108,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                     }
                     throw;
                 }
-                catch (System.Exception ex)
+                catch (Exception ex)
                 {
                     this.Log(ex, LogLevel.Error);
                     exceptionList.Add(ex);
@@ -123,8 +124,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
             // TimeoutException is thrown only when every attempt ended without a recorded failure,
             // for example ten Busy replies.
             if (exceptionList.Count > 0)
-                throw new System.AggregateException(exceptionList);
-            throw new System.TimeoutException();
+                throw new AggregateException(exceptionList);
+            throw new TimeoutException();
         }
 
         /// <summary>
@@ -189,7 +190,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                     await Stream.WriteAsync(packetBytes, 0, packetBytes.Length).ConfigureAwait(false);
                     this.Log(LogLevel.Debug, $"{_instanceNumber} => Paket #{transactionID} ({request.GetType().Name} => {request}) gesendet.");
                 }
-                catch (System.Exception ex)
+                catch (Exception ex)
                 {
                     completionSource.TrySetException(ex);
                     subscription?.Dispose();
@@ -205,7 +206,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                     // completes as soon as a reply arrives. Only a request still pending at that
                     // point stops listening and gets TimeoutException.
                     subscription?.Dispose();
-                    completionSource.TrySetException(new System.TimeoutException());
+                    completionSource.TrySetException(new TimeoutException());
                 }
             });
 
@@ -223,7 +224,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
 
             var attempt = 0;
             var success = RequestSuccess.Unknown;
-            var exceptionList = new System.Collections.Generic.List<System.Exception>();
+            var exceptionList = new List<Exception>();
 
             // Any acknowledgment other than Success, such as Busy or ErrorReply, simply uses up an
             // attempt.
@@ -236,7 +237,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                     // Asynchrones Senden
                     success = await SendRequestAsyncInternal(request).ConfigureAwait(false);
                 }
-                catch (System.Exception ex)
+                catch (Exception ex)
                 {
                     this.Log(ex, LogLevel.Error);
                     exceptionList.Add(ex);
@@ -253,8 +254,8 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
             if (success != RequestSuccess.Success)
             {
                 if (exceptionList.Count > 0)
-                    throw new System.AggregateException(exceptionList);
-                throw new System.TimeoutException();
+                    throw new AggregateException(exceptionList);
+                throw new TimeoutException();
             }
             this.Log(LogLevel.Debug, $@"Fertig! (Success = {success}; Versuch {attempt}/{MAX_SEND_ATTEMPTS})");
         }
@@ -301,7 +302,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                     await Stream.WriteAsync(packetBytes, 0, packetBytes.Length).ConfigureAwait(false);
                     this.Log(LogLevel.Debug, $"{_instanceNumber} => Paket #{transactionID} ({request.GetType().Name} => {request}) gesendet.");
                 }
-                catch (System.Exception ex)
+                catch (Exception ex)
                 {
                     completionSource.TrySetException(ex);
                     subscription?.Dispose();
@@ -314,7 +315,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.Services
                 if (!completionSource.Task.IsCompleted)
                 {
                     subscription?.Dispose();
-                    completionSource.TrySetException(new System.TimeoutException());
+                    completionSource.TrySetException(new TimeoutException());
                 }
             });
 

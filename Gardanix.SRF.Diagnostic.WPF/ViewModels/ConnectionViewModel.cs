@@ -23,7 +23,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 			this.CommunicationService.PropertyChanged += this.CommunicationService_PropertyChanged;
 			// Re-reads the localized state text when the Tx dictionary changes, for example after
 			// a language switch.
-			Unclassified.TxLib.Tx.DictionaryChanged += (sender, e) => this.OnPropertyChanged(nameof(this.ConnectionStateText));
+			DictionaryChanged += (sender, e) => this.OnPropertyChanged(nameof(this.ConnectionStateText));
 
 			this.RefreshPortsCommand = new RelayCommand(this.RefreshPorts, this.CanRefreshPorts);
 			this.ConnectCommand = new NotifyingRelayCommand(p => this.Connect(), p => !this.IsConnected && this.CommunicationService.CanConnect)

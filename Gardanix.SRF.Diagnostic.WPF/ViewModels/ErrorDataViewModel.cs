@@ -10,7 +10,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
     /// <summary>
     /// Read-only view of one logged error entry; the only property that can change is Index.
     /// </summary>
-    internal class ErrorDataViewModel : Utilities.BaseViewModel
+    internal class ErrorDataViewModel : BaseViewModel
     {
         internal ErrorData ModelObject { get; }
 

@@ -17,7 +17,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 			// Text, then cached.
 			_licenseInfoText = new Lazy<string>( () =>
 			{
-				using( var stream = GetType().Assembly.GetManifestResourceStream($"Gardanix.SRF.Diagnostic.WPF.3rdPartyLicenses.txt") )
+				using( var stream = GetType().Assembly.GetManifestResourceStream("Gardanix.SRF.Diagnostic.WPF.3rdPartyLicenses.txt") )
 				using( var reader = new StreamReader(stream) )
 				{
 					return reader.ReadToEnd();

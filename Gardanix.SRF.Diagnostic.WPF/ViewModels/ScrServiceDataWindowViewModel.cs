@@ -19,7 +19,6 @@ using Unclassified.TxLib;
 
 using static Unclassified.TxLib.Tx;
 
-using Collection = System.Collections.ObjectModel.Collection<System.Collections.Generic.KeyValuePair<System.DateTime, Gardanix.SRF.Diagnostic.WPF.ViewModels.ScrServiceDataViewModel>>;
 using LimitedCollection = System.Collections.ObjectModel.LimitedObservableCollection<System.Collections.Generic.KeyValuePair<System.DateTime, Gardanix.SRF.Diagnostic.WPF.ViewModels.ScrServiceDataViewModel>>;
 using ReadOnlyLimitedCollection = System.Collections.ObjectModel.ReadOnlyLimitedObservableCollection<System.Collections.Generic.KeyValuePair<System.DateTime, Gardanix.SRF.Diagnostic.WPF.ViewModels.ScrServiceDataViewModel>>;
 

@@ -13,6 +13,7 @@ using Gardanix.SRF.Diagnostic.WPF.Selectors;
 using Gardanix.Utilities;
 using LiveCharts;
 using LiveCharts.Defaults;
+using Unclassified.TxLib;
 
 namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 {
@@ -146,19 +147,19 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
           switch (ModelObject.Data.GetDevice())
           {
             case Device.EmergencyStopPattern:
-              return Unclassified.TxLib.Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Emergency stop patterns.Name",
-                                             "circuitID", $"{ModelObject.Circuit.ID + 1}",
-                                             "sensorID", $"{ID + 1:00}");
+              return Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Emergency stop patterns.Name",
+                          "circuitID", $"{ModelObject.Circuit.ID + 1}",
+                          "sensorID", $"{ID + 1:00}");
 
             case Device.ConnectionBoxPattern:
-              return Unclassified.TxLib.Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Connection box patterns.Name",
-                                             "circuitID", $"{ModelObject.Circuit.ID + 1}",
-                                             "sensorID", $"{ID + 1:00}");
+              return Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Connection box patterns.Name",
+                          "circuitID", $"{ModelObject.Circuit.ID + 1}",
+                          "sensorID", $"{ID + 1:00}");
 
             default:
-              return Unclassified.TxLib.Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Default patterns.Name",
-                                             "circuitID", $"{ModelObject.Circuit.ID + 1}",
-                                             "sensorID", $"{ID + 1:00}");
+              return Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Default patterns.Name",
+                          "circuitID", $"{ModelObject.Circuit.ID + 1}",
+                          "sensorID", $"{ID + 1:00}");
           }
         }
 
@@ -182,9 +183,9 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
         if (!string.IsNullOrEmpty(ModelObject.Position))
           return ModelObject.Position;
 
-        return Unclassified.TxLib.Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Default patterns.Position",
-                                       "circuitID", $"{ModelObject.Circuit.ID + 1}",
-                                       "sensorID", $"{ID + 1:00}");
+        return Tx.T("SRF.Diagnostic.WPF:ViewModels.SensorViewModel.Default patterns.Position",
+                    "circuitID", $"{ModelObject.Circuit.ID + 1}",
+                    "sensorID", $"{ID + 1:00}");
       }
       set
       {

@@ -16,7 +16,7 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 
       // A single zero byte is placed ahead of the stored timestamp bytes before TimeStamp converts
       // them.
-      this.Timestamp = (DateTime)new Structures.TimeStamp 
+      this.Timestamp = (DateTime)new TimeStamp 
       { 
         Bytes = new byte[] { 0x00 }.Concat(model.TimestampBytes).ToArray() 
       };
