@@ -10,9 +10,9 @@ namespace Gardanix.Utilities
 	{
 		public static void DataGridAutoGeneratingColumnEventHandler(object sender, DataGridAutoGeneratingColumnEventArgs e)
 		{
-			var displayName = (e.PropertyDescriptor as PropertyDescriptor)?.Attributes[typeof(DisplayNameAttribute)] as DisplayNameAttribute;
-			if (!string.IsNullOrEmpty(displayName?.DisplayName))
-				e.Column.Header = displayName.DisplayName;
+			var displayNameAttribute = (e.PropertyDescriptor as PropertyDescriptor)?.Attributes[typeof(DisplayNameAttribute)] as DisplayNameAttribute;
+			if (!string.IsNullOrEmpty(displayNameAttribute?.DisplayName))
+				e.Column.Header = displayNameAttribute.DisplayName;
 		}
 	}
 }

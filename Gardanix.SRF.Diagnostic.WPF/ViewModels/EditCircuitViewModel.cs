@@ -91,11 +91,11 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 				this.Circuit.MachinePosition = this.MachinePosition;
 				await this.Circuit.CommitAsync(null);
 
-				foreach (var sensor in this.Sensors)
+				foreach (var texts in this.Sensors)
 				{
-					sensor.Sensor.Name = sensor.Name;
-					sensor.Sensor.Position = sensor.Position;
-					await sensor.Sensor.CommitAsync(null);
+					texts.Sensor.Name = texts.Name;
+					texts.Sensor.Position = texts.Position;
+					await texts.Sensor.CommitAsync(null);
 				}
 			}
 			finally

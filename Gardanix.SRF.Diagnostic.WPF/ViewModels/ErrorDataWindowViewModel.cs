@@ -59,10 +59,10 @@ namespace Gardanix.SRF.Diagnostic.WPF.ViewModels
 				// The sort is stable, so entries with the same timestamp keep the device's order,
 				// which is newest first.
 				this.ErrorData.Clear();
-				foreach (var errorData in result.ErrorData.Select(e => new ErrorDataViewModel(e)).OrderByDescending(e => e.Timestamp))
+				foreach (var entry in result.ErrorData.Select(data => new ErrorDataViewModel(data)).OrderByDescending(entry => entry.Timestamp))
 				{
-					errorData.Index = this.ErrorData.Count;
-					this.ErrorData.Add(errorData);
+					entry.Index = this.ErrorData.Count;
+					this.ErrorData.Add(entry);
 				}
 
 				if (result.Exception != null)

@@ -64,13 +64,15 @@ namespace Gardanix.SRF.Diagnostic.Services
 						if (header[0] == "Circuit")
 						{
 							FinishCircuit(circuits, sensors);
-							current = new Circuit { ID = id };
-							circuits.Add((Circuit)current);
+							var circuit = new Circuit { ID = id };
+							circuits.Add(circuit);
+							current = circuit;
 						}
 						else if (header[0] == "Sensor" && circuits.Any())
 						{
-							current = new Sensor { ID = id };
-							sensors.Add((Sensor)current);
+							var sensor = new Sensor { ID = id };
+							sensors.Add(sensor);
+							current = sensor;
 						}
 						else
 							throw new InvalidDataException($"Line {lineNumber}: unexpected section '{line}'.");
